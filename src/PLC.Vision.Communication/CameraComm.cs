@@ -416,7 +416,7 @@ namespace Emgu.CV.UI
                     return StatusType.CRC_Err;
                 }
                 int length = BitConverter.ToInt32(raw, 3);
-                if (length <= 0 || raw.Length != length + 10)
+                if (length < 0 || raw.Length != length + 10)
                 {
                     Command = CommandType.None;
                     Value = null;
@@ -837,7 +837,7 @@ namespace Emgu.CV.UI
                         var buff = new byte[TcpClient.Available];
                         TcpClient.Client.Receive(buff);
 
-                        var Status = ParseDataFrame(buff, Num, CommandType.Trigger);
+                        var Status = ParseDataFrame(buff, Num, Command);
 
                         if (Status == StatusType.OK) return StatusType.OK;
                         else return Status;
@@ -867,7 +867,7 @@ namespace Emgu.CV.UI
                         var buff = new byte[TcpClient.Available];
                         TcpClient.Client.Receive(buff);
 
-                        var Status = ParseDataFrame(buff, Num, CommandType.Trigger);
+                        var Status = ParseDataFrame(buff, Num, Command);
 
                         if (Status == StatusType.OK) return StatusType.OK;
                         else return Status;

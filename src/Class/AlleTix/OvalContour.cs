@@ -1,4 +1,4 @@
-using Emgu.CV.UI.ROI.Contour;
+using static Emgu.CV.UI.ROI.Contour;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

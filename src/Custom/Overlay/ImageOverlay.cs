@@ -26,6 +26,14 @@ namespace Emgu.CV.UI.Overlay
 			OverlaysChangedTimer.Tick += OverlaysChangedTimer_Tick;
 		}
 
+		[System.Runtime.Serialization.OnDeserialized]
+		private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+		{
+			OverlaysChangedTimer = new Timer();
+			OverlaysChangedTimer.Interval = 20;
+			OverlaysChangedTimer.Tick += OverlaysChangedTimer_Tick;
+		}
+
 		private void OverlaysChangedTimer_Tick(object sender, System.EventArgs e)
 		{
 			OverlaysChangedTimer.Stop();

@@ -1604,7 +1604,7 @@ namespace Emgu.CV.UI.Overlay
                         arc.Center.Y = ArcPass.Center.Y;
                         arc.Radius = ArcPass.R;
                         arc.StartAngle = sang;
-                        if (ArcPass.Arc_Dir == Main.Direction.ClockWise) //clockwise://Adjust the end point angle, so that the mouse moves along the direction of the arc along when the arc is drawn
+                        if (ArcPass.Arc_Dir == Arc_Dir.顺时针) //clockwise://Adjust the end point angle, so that the mouse moves along the direction of the arc along when the arc is drawn
                         {
                             if (endang > sang)
                             {
@@ -2062,7 +2062,7 @@ namespace Emgu.CV.UI.Overlay
                             IsDraw = true;
                             ArcPass.StartAngle = (float)(Main.Angle(ArcPass.Center, Arc.StartPoint) * 57.29577951308232);
                             sweep = ArcPass.CenterAngle;
-                            if (ArcPass.Arc_Dir == Main.Direction.ClockWise)
+                            if (ArcPass.Arc_Dir == Arc_Dir.顺时针)
                             {
                                 step_angle = sweep / Microsoft.VisualBasic.Conversion.Int(sweep);
                                 for (double ang = ArcPass.StartAngle; ang <= ArcPass.StartAngle + sweep + Arc.Circle * 360; ang += step_angle)
@@ -2077,7 +2077,7 @@ namespace Emgu.CV.UI.Overlay
                             else
                             {
                                 step_angle = -1 * sweep / Microsoft.VisualBasic.Conversion.Int(sweep);
-                                for (float ang = ArcPass.StartAngle; ang <= ArcPass.StartAngle - sweep - Arc.Circle * 360; ang += step_angle)
+                                for (float ang = ArcPass.StartAngle; ang >= ArcPass.StartAngle - sweep - Arc.Circle * 360; ang += step_angle)
                                 {
                                     System.Drawing.PointF to = new System.Drawing.PointF();
                                     to.X = (float)(ArcPass.Center.X + ArcPass.R * Math.Cos(ang / 57.29577951308232));
@@ -2098,7 +2098,7 @@ namespace Emgu.CV.UI.Overlay
                         {
                             float StartAng = (float)(Main.Angle(Arc.MidPoint, Arc.StartPoint) * 57.29577951308232); //Angle
                             float EndAng = (float)(Main.Angle(Arc.MidPoint, Arc.EndPoint) * 57.29577951308232);
-                            if (Arc.ArcDir == Main.Direction.ClockWise)
+                            if (Arc.ArcDir == Arc_Dir.顺时针)
                             {
                                 if (EndAng >= StartAng) //right judgement 
                                 {
@@ -2139,7 +2139,7 @@ namespace Emgu.CV.UI.Overlay
                                 }
                                 step_r = (radiusEnd - radiusStart) / Microsoft.VisualBasic.Conversion.Int(sweep);
                                 step_angle = -1 * sweep / Microsoft.VisualBasic.Conversion.Int(sweep);
-                                for (double ang = StartAng; ang <= StartAng - sweep - Arc.Circle * 360; ang += step_angle)
+                                for (double ang = StartAng; ang >= StartAng - sweep - Arc.Circle * 360; ang += step_angle)
                                 {
                                     System.Drawing.PointF to = new System.Drawing.PointF();
                                     if (ang <= StartAng - sweep)

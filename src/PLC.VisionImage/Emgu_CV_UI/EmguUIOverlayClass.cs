@@ -431,7 +431,7 @@ namespace Emgu.CV.UI.Overlay
 
         public void AddText(string text, PointContour origin)
         {
-            Overlay.OverlayTextOptions options = new Overlay.OverlayTextOptions("Arial", 12, System.Drawing.Color.Transparent);
+            Overlay.OverlayTextOptions options = new Overlay.OverlayTextOptions("Arial", 12);
             Overlay.OverlayStructure os = new Overlay.OverlayStructure();
             os.Type = Overlay.DrawType.Text;
             os.color = DefaultColor;
@@ -448,7 +448,7 @@ namespace Emgu.CV.UI.Overlay
 
         public void AddText(string text, PointContour origin, Rgb32Value color)
         {
-            Overlay.OverlayTextOptions options = new Overlay.OverlayTextOptions("Arial", 12, System.Drawing.Color.Transparent);
+            Overlay.OverlayTextOptions options = new Overlay.OverlayTextOptions("Arial", 12);
             Overlay.OverlayStructure os = new Overlay.OverlayStructure();
             os.Type = Overlay.DrawType.Text;
             os.color = color;
@@ -718,7 +718,9 @@ namespace Emgu.CV.UI.Overlay
             DragStartArrow,
             DragStartDoubleArrow,
             Arrow,
-            DoubleArrow
+            DoubleArrow,
+            DragEndArrow,
+            DragStartEndArrow
         }
         public LineType Type;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Emgu.CV.UI.ROI.Contour;
+using static Emgu.CV.UI.ROI.Contour;
 using System.Xml.Serialization;
 
 namespace Emgu.CV.UI.Overlay

@@ -165,7 +165,7 @@ namespace Emgu.CV.UI.Overlay
             }
             else if (View.Roi.Items[i].EditObj.PosNum > 1)
             {
-                ((CurveContour)View.Roi.Items[i].EditObj.obj).Points[View.Roi.Items[i].EditObj.PosNum - 2] = View.Roi.ToVisionImage(imagePoint);
+                ((CurveContour)View.Roi.Items[i].EditObj.obj).Points[View.Roi.Items[i].EditObj.PosNum - 2] = new PointContour(imagePoint.X, imagePoint.Y, PointContour.PointSymbolType.Cross);
                 View.OnRoiChanged(View.Roi.Items[i], ROI.Contour.ContoursChangedAction.Change);
             }
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Emgu.CV.UI.ROI.Contour;
+using static Emgu.CV.UI.ROI.Contour;
 using System.Xml.Serialization;
 
 

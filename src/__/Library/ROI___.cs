@@ -30,13 +30,13 @@ namespace Emgu.CV.UI.ROI
 
         private readonly ContourType TypeT;
 
-        public Overlay.OverlayStructure EditObj;
+        public OverlayStructure EditObj;
         internal bool IsEdit;
         internal bool IsAdding;
 
         public Contour(Shape shape)
         {
-            EditObj = new Overlay.OverlayStructure(Color) { obj = shape };
+            EditObj = new OverlayStructure(Color) { obj = shape };
             if (shape is PositioningContour)
             {
                 TypeT = ContourType.Positioning;

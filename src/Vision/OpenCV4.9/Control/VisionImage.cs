@@ -156,6 +156,7 @@ namespace Emgu.CV.UI
         {
             if (Image != null)
             {
+                SetLinePixels(line, int.MaxValue, i => value.Color);
                 OnImageChange();
             }
         }
@@ -163,7 +164,21 @@ namespace Emgu.CV.UI
         {
             if (Image != null)
             {
+                SetLinePixels(line, pixels.Rgb32.Length, i => pixels.Rgb32[i]);
                 OnImageChange();
+            }
+        }
+        // 沿直线按 GetLinePixels 读取的顺序写像素
+        private void SetLinePixels(Emgu.CV.UI.Overlay.LineContour line, int count, Func<int, Rgb32Value> value)
+        {
+            int L = (int)Main.GetDistance(line.Start, line.End);
+            float dX = (line.End.X - line.Start.X) / L;
+            float dY = (line.End.Y - line.Start.Y) / L;
+            for (var i = 0; i < L && i < count; i++)
+            {
+                float x = line.Start.X + dX * i, y = line.Start.Y + dY * i;
+                if (Convert.ToInt32(x) >= 0 && Convert.ToInt32(x) < Image.Width && Convert.ToInt32(y) >= 0 && Convert.ToInt32(y) < Image.Height)
+                    CvInvoke.cvSet2D(Image.Ptr, (int)y, (int)x, value(i).Scalar);
             }
         }
         public void SetLinePixels(Emgu.CV.UI.ROI.Roi line, PixelValue1D pixels)
@@ -175,6 +190,9 @@ namespace Emgu.CV.UI
         {
             if (Image != null)
             {
+                for (var i = 0; i < array.Rgb32.GetLength(0) && i < Image.Height; i++)
+                    for (var j = 0; j < array.Rgb32.GetLength(1) && j < Image.Width; j++)
+                        CvInvoke.cvSet2D(Image.Ptr, i, j, array.Rgb32[i, j].Scalar);
                 OnImageChange();
             }
         }
@@ -412,7 +430,7 @@ namespace Emgu.CV.UI
                         var r_outside = (float)Main.GetDistance(((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).EndPoint, ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).MidPoint);
                         var a_start = (float)(Main.Angle(((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).MidPoint, ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).StartPoint) * 57.29577951308232d);
                         var a_end = (float)(Main.Angle(((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).MidPoint, ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).EndPoint) * 57.29577951308232d);
-                        if (((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).ArcDir == Emgu.CV.UI.Overlay.Arc1Contour.enumRota.CW)
+                        if (((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).ArcDir == Arc_Dir.顺时针)
                         {
                             if (a_end >= a_start)
                                 angle = a_end - a_start;
@@ -449,7 +467,7 @@ namespace Emgu.CV.UI
                             var a_add = (r_outside - r_inside) / (int)Math.Truncate((double)angle);
                             intensity = -angle / (int)Math.Truncate((double)angle);
                             var pt = new Emgu.CV.UI.Overlay.PointContour();
-                            for (var i = a_start; i <= a_start - angle + ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity)
+                            for (var i = a_start; i >= a_start - angle - ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity)
                             {
                                 if (i <= a_start - angle)
                                 {
@@ -476,7 +494,7 @@ namespace Emgu.CV.UI
                         {
                             var a = (float)(Main.Angle(arcpass.Center, ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).StartPoint) * 57.29577951308232d);
                             var angle = arcpass.CenterAngle;
-                            if (arcpass.Arc_Dir == ArcPass.ArcInfo.CW)
+                            if (arcpass.Arc_Dir == Arc_Dir.顺时针)
                             {
                                 var intensity_angle = angle / (int)Math.Truncate((double)angle);
                                 for (var i = a; i <= a + angle + ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity_angle)
@@ -494,7 +512,7 @@ namespace Emgu.CV.UI
                             else
                             {
                                 var intensity_angle = -angle / (int)Math.Truncate((double)angle);
-                                for (var i = a; i <= a - angle + ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity_angle)
+                                for (var i = a; i >= a - angle - ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity_angle)
                                 {
                                     var pt = new Emgu.CV.UI.Overlay.PointContour();
                                     pt.X = arcpass.Center.X + arcpass.R * (float)Math.Cos(i / 57.29577951308232);

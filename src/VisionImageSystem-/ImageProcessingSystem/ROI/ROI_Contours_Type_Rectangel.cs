@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Emgu.CV;
-using Emgu.CV.Util;
 using Emgu.CV.UI.Overlay;
 using Emgu.CV.UI.ROI;
 

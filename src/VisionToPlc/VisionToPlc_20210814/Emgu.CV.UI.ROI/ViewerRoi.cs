@@ -577,7 +577,7 @@ namespace Emgu.CV.UI.ROI
                         tEndDist = (float)Main.GetDistance(Arc1.EndPoint, Arc1.MidPoint);
                         tStartAngle = (float)(Main.Angle(Arc1.MidPoint, Arc1.StartPoint) * 57.29577951308232);
                         tEndAngle = (float)(Main.Angle(Arc1.MidPoint, Arc1.EndPoint) * 57.29577951308232);
-                        if (Arc1.ArcDir == Arc1Contour.ArcDirection.Anticlockwise)
+                        if (Arc1.ArcDir == Arc_Dir.顺时针)
                         {
                             if (tEndAngle >= tStartAngle)
                             {
@@ -627,7 +627,7 @@ namespace Emgu.CV.UI.ROI
                             float tStep1 = (tEndDist - tStartDist) / Conversion.Int(tAngle);
                             tRadius = -tAngle / Conversion.Int(tAngle);
                             PointContour ArcPoint = new PointContour();
-                            for (float tRAngle = tStartAngle; tRAngle <= tStartAngle - tAngle + Arc1.Circle * 360; tRAngle += tRadius)
+                            for (float tRAngle = tStartAngle; tRAngle >= tStartAngle - tAngle - Arc1.Circle * 360; tRAngle += tRadius)
                             {
                                 if (tRAngle <= (tStartAngle - tAngle))
                                 {
@@ -653,7 +653,7 @@ namespace Emgu.CV.UI.ROI
                         {
                             float tStartAngle = (float)(Main.Angle(pass.Center, Arc1.StartPoint) * 57.29577951308232);
                             float tCenterAngle = pass.CenterAngle;
-                            if (pass.Arc_Dir == ArcPass.Direct.AntiClockwise)
+                            if (pass.Arc_Dir == Arc_Dir.顺时针)
                             {
                                 // 顺时针
                                 float tRAngle = tCenterAngle / Conversion.Int(tCenterAngle);
@@ -673,7 +673,7 @@ namespace Emgu.CV.UI.ROI
                             {
                                 // 逆时针
                                 float tRAngle = -tCenterAngle / Conversion.Int(tCenterAngle);
-                                for (float tAngle = tStartAngle; tAngle <= tStartAngle - tCenterAngle + Arc1.Circle * 360; tAngle += tRAngle)
+                                for (float tAngle = tStartAngle; tAngle >= tStartAngle - tCenterAngle - Arc1.Circle * 360; tAngle += tRAngle)
                                 {
                                     PointContour ArcPoint = new PointContour();
                                     ArcPoint.X = (float)(pass.Center.X + pass.R * Math.Cos(tAngle / 57.29577951308232));

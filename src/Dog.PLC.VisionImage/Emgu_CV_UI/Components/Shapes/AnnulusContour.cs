@@ -1,9 +1,8 @@
-using Garretor.VisionandPlc;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using Emgu.CV.UI.ROI.Contour;
+using static Emgu.CV.UI.ROI.Contour;
 
 namespace Emgu.CV.UI.Overlay
 {
@@ -296,6 +295,7 @@ namespace Emgu.CV.UI.Overlay
                     AnnulusContour annulusContour = View.Roi.Items[i].EditObj.obj as AnnulusContour;
                     if (annulusContour != null)
                     {
+                        annulusContour.OuterRadius = (float)Main.GetDistance(annulusContour.Center, View.ImagePosition);
                         annulusContour.InnerRadius = annulusContour.OuterRadius / 3f;
                         View.OnRoiChanged(View.Roi.Items[i], ContoursChangedAction.Change);
                         break;

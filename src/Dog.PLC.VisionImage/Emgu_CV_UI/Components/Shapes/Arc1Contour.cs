@@ -6,7 +6,7 @@ using Emgu.CV.Structure;
 using Math = System.Math;
 using System.Numerics;
 using System.Windows.Media.Media3D;
-using Emgu.CV.UI.ROI.Contour;
+using static Emgu.CV.UI.ROI.Contour;
 using Quaternion = System.Numerics.Quaternion;
 
 namespace Emgu.CV.UI.Overlay
