@@ -23,7 +23,8 @@ namespace CameraController
             new ProcessInfo { ID = 1, Name = "Scheme 1" },
             new ProcessInfo { ID = 2, Name = "Scheme 2" }
         };
-        private static readonly List<TcpClient> Clients = new List<TcpClient>();
+        // Clients that have sent no command: those that only listen for live images
+        private static readonly List<TcpClient> Listeners = new List<TcpClient>();
         private static string imageFile;
         private static long loadedScheme = 1;
         private static bool live;
@@ -39,7 +40,7 @@ namespace CameraController
             while (true)
             {
                 var client = listener.AcceptTcpClient();
-                lock (Clients) Clients.Add(client);
+                lock (Listeners) Listeners.Add(client);
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
@@ -62,6 +63,7 @@ namespace CameraController
                         buffer.RemoveRange(0, frame.Length);
                         if (FrameCheckS(frame, frame[1], out var command, out var value) != StatusType.OK)
                             continue;
+                        lock (Listeners) Listeners.Remove(client);
                         var answer = Answer(frame[1], command, value);
                         lock (client) stream.Write(answer, 0, answer.Length);
                     }
@@ -70,7 +72,7 @@ namespace CameraController
             catch (IOException)
             {
             }
-            lock (Clients) Clients.Remove(client);
+            lock (Listeners) Listeners.Remove(client);
             client.Close();
         }
 
@@ -126,7 +128,8 @@ namespace CameraController
         }
 
         /// <summary>
-        /// While live images are on, sends an image frame to every connected client a few times a second
+        /// While live images are on, sends an image frame to every listening client a few times a second
+        /// (a client that sends commands reads only the answers to them)
         /// </summary>
         private static void PushLiveImages()
         {
@@ -137,7 +140,7 @@ namespace CameraController
                     continue;
                 var frame = CreateCommandS(liveNum, CommandType.UpdateImage, StatusType.OK, ReadImage());
                 TcpClient[] clients;
-                lock (Clients) clients = Clients.ToArray();
+                lock (Listeners) clients = Listeners.ToArray();
                 foreach (var client in clients)
                 {
                     try
