@@ -258,6 +258,19 @@ namespace VisionUI.Tests
         }
 
         [Fact]
+        public void A_positioning_mark_is_moved_by_its_centre_and_turned_by_its_width_line_end()
+        {
+            var box = Viewer();
+            box.Roi.Add(new PositioningContour(20, 50, 12, 100));
+            var mark = (PositioningContour)box.Roi[0].Shape;
+            box.Drag(40, 100, 60, 100);
+            At(mark, 30, 50);
+            // The width line ends 100 + 12 pixels right of the centre
+            box.Drag(284, 100, 60, 36);
+            Assert.Equal(-90, mark.C, 1);
+        }
+
+        [Fact]
         public void Roi_changes_in_code_are_reported()
         {
             var box = Viewer();
