@@ -181,6 +181,8 @@ namespace VisionUI.Tests
             box.VisionImage.Overlays.Default.AddRectangle(new RectangleContour(10, 10, 30, 20), Rgb32Value.RedColor, Overlay.DrawingMode.PaintValue);
             box.VisionImage.Overlays["marks"].AddRectangle(new RectangleContour(60, 60, 10, 10), new Rgb32Value(0, 0, 255), Overlay.DrawingMode.PaintValue);
             box.Roi.Add(new LineContour(new PointContour(0, 90), new PointContour(100, 90)), Rgb32Value.GreenColor);
+            // The upper half of the circle of radius 20 about (50, 50), drawn anticlockwise
+            box.Roi.Add(new Arc1Contour(new PointContour(70, 50), new PointContour(50, 30), new PointContour(30, 50), Arc1Contour.ArcType.Three), Rgb32Value.GreenColor);
             using (var shot = new Bitmap(200, 200))
             {
                 box.DrawToBitmap(shot, new Rectangle(0, 0, 200, 200));
@@ -189,6 +191,8 @@ namespace VisionUI.Tests
                 Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(130, 130).ToArgb());
                 Assert.Contains(Enumerable.Range(178, 5), y => shot.GetPixel(100, y).ToArgb() == Color.Lime.ToArgb());
                 Assert.Equal(Color.FromArgb(60, 60, 60).ToArgb(), shot.GetPixel(100, 170).ToArgb());
+                Assert.Contains(Enumerable.Range(56, 8), y => shot.GetPixel(100, y).ToArgb() == Color.Lime.ToArgb());
+                Assert.Equal(Color.FromArgb(60, 60, 60).ToArgb(), shot.GetPixel(100, 140).ToArgb());
             }
         }
 
