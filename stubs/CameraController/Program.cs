@@ -4,7 +4,6 @@
 // Usage: mono CameraController.exe <address> <port> <image file>
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -69,8 +68,9 @@ namespace CameraController
                     }
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
+                // a closed connection or a damaged frame ends this client
             }
             lock (Listeners) Listeners.Remove(client);
             client.Close();
