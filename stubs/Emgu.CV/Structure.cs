@@ -8,16 +8,16 @@ namespace Emgu.CV.Structure
     [Serializable]
     public struct MCvScalar
     {
-        public double V0, V1, V2, V3;
+        public double V0, V1, V2;
 
-        public MCvScalar(double v0, double v1 = 0, double v2 = 0, double v3 = 0)
+        public MCvScalar(double v0, double v1 = 0, double v2 = 0)
         {
-            V0 = v0; V1 = v1; V2 = v2; V3 = v3;
+            V0 = v0; V1 = v1; V2 = v2;
         }
 
         internal double this[int channel]
         {
-            get { return channel == 0 ? V0 : channel == 1 ? V1 : channel == 2 ? V2 : V3; }
+            get { return channel == 0 ? V0 : channel == 1 ? V1 : V2; }
         }
 
         internal static MCvScalar FromChannels(byte[] data, int offset, int channels)
@@ -40,11 +40,6 @@ namespace Emgu.CV.Structure
     public struct Bgr : IColor
     {
         public double Blue, Green, Red;
-
-        public Bgr(double blue, double green, double red)
-        {
-            Blue = blue; Green = green; Red = red;
-        }
 
         public int Dimension => 3;
 

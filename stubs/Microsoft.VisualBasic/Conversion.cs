@@ -8,7 +8,5 @@ namespace Microsoft.VisualBasic
     {
         /// <summary>The largest whole number not above the value, as VB's Int.</summary>
         public static float Int(float number) => (float)Math.Floor(number);
-
-        public static double Int(double number) => Math.Floor(number);
     }
 }
