@@ -139,7 +139,7 @@ namespace Emgu.CV.UI
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            ImagePosition = new PointF((float)(e.X / zoomScale), (float)(e.Y / zoomScale));
+            ImagePosition = ToImage(e.Location);
             if (e.Button != MouseButtons.Left || Image == null)
                 return;
             int selected = Roi.IsAdding ? -1 : Roi.Items.FindIndex(c => c.IsScope);
@@ -158,7 +158,7 @@ namespace Emgu.CV.UI
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            ImagePosition = new PointF((float)(e.X / zoomScale), (float)(e.Y / zoomScale));
+            ImagePosition = ToImage(e.Location);
             if (Image == null)
                 return;
             Contour adding = Roi.Items.Find(c => c.IsAdding);
@@ -180,12 +180,17 @@ namespace Emgu.CV.UI
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            ImagePosition = new PointF((float)(e.X / zoomScale), (float)(e.Y / zoomScale));
+            ImagePosition = ToImage(e.Location);
             Contour adding = Roi.Items.Find(c => c.IsAdding);
             if (dragIndex >= 0)
                 dragIndex = -1;
             else if (Image != null && Roi.IsAdding && adding != null)
                 MouseUp(adding.Type);
+        }
+
+        private PointF ToImage(Point point)
+        {
+            return new PointF((float)(point.X / zoomScale), (float)(point.Y / zoomScale));
         }
 
         /// <summary>

@@ -147,12 +147,7 @@ namespace Emgu.CV
                 }
         }
 
-        public Image<TColor, TDepth> Clone()
-        {
-            var image = new Image<TColor, TDepth>(0, 0);
-            image.CopyFrom(this, Channels);
-            return image;
-        }
+        public Image<TColor, TDepth> Clone() => Convert<TColor, TDepth>();
 
         public Image<TOtherColor, TOtherDepth> Convert<TOtherColor, TOtherDepth>() where TOtherColor : struct, IColor where TOtherDepth : new()
         {
