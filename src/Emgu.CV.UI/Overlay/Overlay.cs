@@ -2743,8 +2743,8 @@ namespace Emgu.CV.UI.Overlay
             List<System.Drawing.Color> RGB = new List<System.Drawing.Color>();
             for (float Angle = Arc.StartAngle; Angle <= Arc.StartAngle + Arc.SweepAngle; Angle += AngleIncrement)
             {
-                float x = (Arc.Center.X + Arc.Radius * (float)Math.Sin(Angle / 57.29577951308232));
-                float y = Arc.Center.Y + Arc.Radius * (float)Math.Cos(Angle / 57.29577951308232);
+                float x = (Arc.Center.X + Arc.Radius * (float)Math.Cos(Angle / 57.29577951308232));
+                float y = Arc.Center.Y + Arc.Radius * (float)Math.Sin(Angle / 57.29577951308232);
 
                 RGB.Add(ImageViewer.VisionImage.GetPixel(x, y).Color.ReversibleColor.Color);
             }
@@ -2758,8 +2758,8 @@ namespace Emgu.CV.UI.Overlay
             for (float Angle = Arc.StartAngle; Angle <= Arc.StartAngle + Arc.SweepAngle; Angle += AngleIncrement)
             {
                 float Scale = (float)(1 / ImageViewer.ZoomScale);
-                float x = Arc.Center.X + Arc.Radius * (float)Math.Sin(Angle / 57.29577951308232) - Scale / 2;
-                float y = Arc.Center.Y + Arc.Radius * (float)Math.Cos(Angle / 57.29577951308232) - Scale / 2;
+                float x = Arc.Center.X + Arc.Radius * (float)Math.Cos(Angle / 57.29577951308232) - Scale / 2;
+                float y = Arc.Center.Y + Arc.Radius * (float)Math.Sin(Angle / 57.29577951308232) - Scale / 2;
                 using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[(int)((Angle - Arc.StartAngle) / AngleIncrement)]))
                 {
                     ImageViewer.Graphics.FillRectangle(solidBrush, new System.Drawing.RectangleF(x, y, Scale, Scale));
