@@ -143,6 +143,7 @@ namespace Emgu.CV.UI
             if (e.Button != MouseButtons.Left || Image == null)
                 return;
             int selected = Roi.IsAdding ? -1 : Roi.Items.FindIndex(c => c.IsScope);
+            Contour adding = Roi.Items.Find(c => c.IsAdding);
             if (selected >= 0)
             {
                 dragIndex = selected;
@@ -151,6 +152,8 @@ namespace Emgu.CV.UI
             }
             else if (e.Clicks > 1 && Roi.IsAdding)
                 EndAdding();
+            else if (Roi.IsAdding && adding != null)
+                MouseDown(adding.Type);
             else if (DrawingTool != null)
                 MouseDown(DrawingTool.Value);
         }

@@ -211,6 +211,19 @@ namespace VisionUI.Tests
         }
 
         [Fact]
+        public void A_click_while_a_shape_of_another_tool_is_added_ends_that_shape()
+        {
+            var box = Viewer();
+            box.DrawingTool = Contour.ContourType.Line;
+            box.Down(20, 20).Move(80, 60);
+            box.DrawingTool = Contour.ContourType.Polyline;
+            box.Down(80, 60);
+            At(((LineContour)box.Roi[0].Shape).End, 40, 30);
+            box.Move(150, 150).Down(150, 150);
+            Assert.Equal(Contour.ContourType.Polyline, box.Roi.Items.Last().Type);
+        }
+
+        [Fact]
         public void A_line_is_stretched_by_its_end_and_moved_by_its_body()
         {
             var box = Viewer();
