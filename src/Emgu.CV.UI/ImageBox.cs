@@ -171,7 +171,8 @@ namespace Emgu.CV.UI
                 MouseMove(adding.Type);
             else if (!Roi.IsAdding)
             {
-                bool onRefresh = false;
+                // A shape hovered until now is repainted plain when the mouse has left it
+                bool onRefresh = Roi.Items.Exists(c => c.IsScope);
                 Cursor = Cursors.Default;
                 for (int i = 0; i < Roi.Count; i++)
                     CheckEx(Roi.Items[i].Type, i, ImagePosition, ref onRefresh);

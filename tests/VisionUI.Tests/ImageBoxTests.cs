@@ -224,6 +224,19 @@ namespace VisionUI.Tests
         }
 
         [Fact]
+        public void A_hovered_shape_is_repainted_when_the_mouse_leaves_it()
+        {
+            var box = Viewer();
+            box.CreateControl();
+            box.Roi.Add(new RectangleContour(10, 10, 30, 20));
+            box.Move(20, 20);
+            int repaints = 0;
+            box.Invalidated += (sender, e) => repaints++;
+            box.Move(150, 150);
+            Assert.True(repaints > 0);
+        }
+
+        [Fact]
         public void A_line_is_stretched_by_its_end_and_moved_by_its_body()
         {
             var box = Viewer();
