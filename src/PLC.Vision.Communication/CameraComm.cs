@@ -7,6 +7,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using TreeNode = Emgu.CV.UI.TreeNode;
 
@@ -150,6 +151,8 @@ namespace Emgu.CV.UI
 
         readonly System.Windows.Forms.Timer time;
 
+        Task connecting = Task.CompletedTask;
+
         public bool IsStop;
 
         public readonly byte Num;
@@ -177,19 +180,30 @@ namespace Emgu.CV.UI
             time.Stop();
             try
             {
-                if (!IsStop && Tcp_Client() && TcpClient.Available > 0)
+                if (!IsStop && !Connected && connecting.IsCompleted)
+                    connecting = Task.Run(() => Tcp_Client());    // 后台连接, 不阻塞界面线程
+                if (!IsStop && Connected && TcpClient.Available > 0)
                 {
                     var buffer = new byte[TcpClient.Available];
                     if (TcpClient.Client.Receive(buffer) > 0)
                     {
                         CommBuffer.AddRange(buffer);
 
-                        if (FrameCheck(CommBuffer.ToArray(), out var Num, out var result) == StatusType.OK
-                            && Num != 255 && result != null)
+                        // 逐帧取出: 丢弃帧头前的杂散字节, 等待整帧到齐
+                        while (CommBuffer.Count >= 8)
                         {
-                            CommBuffer.Clear();
-                            var Img = BinarySerializer.Deserialize<VisionImage>(result);
-                            if (Img != default) OnImageChange(Num, Img);
+                            var size = CommBuffer[0] == 0x02 ? BitConverter.ToInt32(CommBuffer.ToArray(), 4) + 11 : 0;
+                            if (size < 11) { CommBuffer.RemoveAt(0); continue; }
+                            if (CommBuffer.Count < size) break;
+                            var frame = CommBuffer.GetRange(0, size).ToArray();
+                            CommBuffer.RemoveRange(0, size);
+
+                            if (FrameCheck(frame, out var Num, out var result) == StatusType.OK
+                                && Num != 255 && result != null)
+                            {
+                                var Img = BinarySerializer.Deserialize<VisionImage>(result);
+                                if (Img != default) OnImageChange(Num, Img);
+                            }
                         }
                     }
                 }
@@ -201,7 +215,11 @@ namespace Emgu.CV.UI
             }
             finally
             {
-                if (!IsStop) time.Start();
+                if (!IsStop)
+                {
+                    time.Interval = Connected ? 10 : 1000;    // 未连接时每秒重连一次
+                    time.Start();
+                }
             }
         }
 
@@ -350,7 +368,7 @@ namespace Emgu.CV.UI
                     return StatusType.CRC_Err;
                 }
                 var length = BitConverter.ToInt32(raw, 4);
-                if (length <= 0 || raw.Length != length + 11)
+                if (length < 0 || raw.Length != length + 11)
                 {
                     value = null;
                     return StatusType.ResultFrameErr;
@@ -762,7 +780,7 @@ namespace Emgu.CV.UI
             var output = CreateCommand(Num, CommandType.GetBaseInfo);
             lock (this)
             {
-                Info.Clear();
+                BaseInfo = new CameraBaseInfo();
 
                 ClearTcpReceiveBuffer();
                 TcpClient.Client.Send(output);
@@ -825,8 +843,6 @@ namespace Emgu.CV.UI
             var output = CreateCommand(Num, Command);
             lock (this)
             {
-                Results.Clear();
-
                 ClearTcpReceiveBuffer();
                 TcpClient.Client.Send(output);
 
@@ -855,8 +871,6 @@ namespace Emgu.CV.UI
             var output = CreateCommand(Num, Command, obj);
             lock (this)
             {
-                Results.Clear();
-
                 ClearTcpReceiveBuffer();
                 TcpClient.Client.Send(output);
 

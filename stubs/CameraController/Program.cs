@@ -115,7 +115,7 @@ namespace CameraController
                         liveNum = num;
                         return CreateCommandS(num, command, StatusType.OK, live);
                     default:
-                        return CreateCommandS(num, command, StatusType.OK, true);
+                        return CreateCommandS(num, command, StatusType.OK);
                 }
             }
         }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -80,6 +81,8 @@ namespace VisionUI.Tests
             var camera = Client();
             Assert.Equal(StatusType.OK, camera.SetTrigger(2));
             Assert.Single(camera.Results);
+            Assert.Equal(StatusType.OK, camera.HeartBeat());
+            Assert.Single(camera.Results);
             Assert.Equal(StatusType.OK, camera.TriggerAOI(3));
             var node = Assert.Single(camera.AOI_Result);
             Assert.Equal("Process 3", node.Name);
@@ -132,8 +135,10 @@ namespace VisionUI.Tests
         {
             var camera = Client();
             camera.BaseInfo = null;
+            Assert.Equal(StatusType.OK, camera.GetJobnumber());
             Assert.Equal(StatusType.OK, camera.GetBaseInfo());
             Assert.NotNull(camera.BaseInfo);
+            Assert.NotEmpty(camera.Info);
             Assert.Equal(StatusType.OK, camera.HighTrigger());
             Assert.Equal(StatusType.OK, camera.CloseHighTrigger());
             Assert.Equal(StatusType.OK, camera.HeartBeat());
@@ -164,6 +169,33 @@ namespace VisionUI.Tests
             camera.Close();
             Assert.Equal(3, from);
             Assert.Equal(new Rgb32Value(2, 5, 7), live.GetPixel(2, 5).Color);
+        }
+
+        [Fact]
+        public void Live_images_after_a_stray_byte_and_two_in_one_read_all_reach_the_listener()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            var listener = new CameraComm(255, "127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port);
+            int images = 0;
+            listener.ImageChange += (num, image) => images++;
+            var watch = Stopwatch.StartNew();
+            while (!server.Pending() && watch.ElapsedMilliseconds < 10000)
+                Application.DoEvents();
+            var frame = CreateCommandS(3, CommandType.UpdateImage, StatusType.OK, TestImages.Positions(4, 3));
+            var bytes = new byte[] { 0 }.Concat(frame).Concat(frame).ToArray();
+            using (var client = server.AcceptTcpClient())
+            {
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                while (images < 2 && watch.ElapsedMilliseconds < 10000)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(5);
+                }
+                listener.Close();
+            }
+            server.Stop();
+            Assert.Equal(2, images);
         }
 
         [Fact]
@@ -202,7 +234,8 @@ namespace VisionUI.Tests
             Assert.Equal(StatusType.Busy, ParseDataFrame(answer, 4, CommandType.GetBaseInfo));
             Assert.Equal(StatusType.ResultFrameErr, ParseDataFrame(answer, 4, CommandType.HeartBeat));
             Assert.Equal(StatusType.ResultFrameErr, ParseDataFrame(answer, 5, CommandType.GetBaseInfo));
-            Assert.Equal(StatusType.ResultFrameErr, ParseDataFrame(CreateCommandS(4, CommandType.HeartBeat, StatusType.OK), 4, CommandType.HeartBeat));
+            Assert.Equal(StatusType.OK, ParseDataFrame(CreateCommandS(4, CommandType.HeartBeat, StatusType.OK), 4, CommandType.HeartBeat));
+            Assert.Throws<SerializationException>(() => BinarySerializer.Deserialize<object>(BinarySerializer.Serialize(new Version(1, 2))));
 
             answer[9] ^= 0xFF;
             Assert.Equal(StatusType.CRC_Err, ParseDataFrame(answer, 4, CommandType.GetBaseInfo));
