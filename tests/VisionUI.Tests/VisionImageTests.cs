@@ -76,6 +76,8 @@ namespace VisionUI.Tests
             yield return new object[] { new RectangleContour(10, 10, 30, 20), 100, 10, 10 };
             yield return new object[] { new RotatedRectangleContour(new PointContour(25, 20), 30, 20, 0), 100, 10, 10 };
             yield return new object[] { new ArcContour(new PointContour(50, 50), 20, 0, 90), 90, 70, 50 };
+            yield return new object[] { new ArcContour(new PointContour(50, 50), 20, 90, -90), 90, 70, 50 };
+            yield return new object[] { new ArcContour(new PointContour(50, 50), 20, 90, 0.5f), 1, 50, 70 };
             yield return new object[] { new Arc1Contour(new PointContour(70, 50), new PointContour(50, 70), new PointContour(30, 50), Arc1Contour.ArcType.Three), 181, 70, 50 };
             // About its middle point, anticlockwise from 0 to 90 degrees: the long way round
             yield return new object[] { new Arc1Contour(new PointContour(70, 50), new PointContour(50, 50), new PointContour(50, 70), Arc1Contour.ArcType.Center, Arc_Dir.逆时针), 271, 70, 50 };

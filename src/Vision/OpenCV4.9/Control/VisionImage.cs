@@ -394,7 +394,7 @@ namespace Emgu.CV.UI
                 }
                 else if (roi.obj is Emgu.CV.UI.Overlay.ArcContour)
                 {
-                    if (((Emgu.CV.UI.Overlay.ArcContour)roi.obj).SweepAngle > 1)
+                    if (Math.Abs(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).SweepAngle) > 1)
                     {
                         if (((Emgu.CV.UI.Overlay.ArcContour)roi.obj).SweepAngle >= 0)
                         {
@@ -415,7 +415,7 @@ namespace Emgu.CV.UI
                     }
                     else
                     {
-                        PixelValue pix = GetPixel(new Emgu.CV.UI.Overlay.PointContour(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Center.X + ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Radius * (float)Math.Cos(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).SweepAngle / 57.29577951308232d), ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Center.Y + ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Radius * (float)Math.Sin(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).SweepAngle / 57.29577951308232d), Emgu.CV.UI.Overlay.PointContour.PointSymbolType.Cross));
+                        PixelValue pix = GetPixel(new Emgu.CV.UI.Overlay.PointContour(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Center.X + ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Radius * (float)Math.Cos(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).StartAngle / 57.29577951308232d), ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Center.Y + ((Emgu.CV.UI.Overlay.ArcContour)roi.obj).Radius * (float)Math.Sin(((Emgu.CV.UI.Overlay.ArcContour)roi.obj).StartAngle / 57.29577951308232d), Emgu.CV.UI.Overlay.PointContour.PointSymbolType.Cross));
                         pixels.Add(pix.Color);
                     }
                     return new PixelValue1D(pixels.ToArray());
