@@ -179,7 +179,10 @@ namespace VisionUI.Tests
         {
             var box = Viewer();
             box.VisionImage.Overlays.Default.AddRectangle(new RectangleContour(10, 10, 30, 20), Rgb32Value.RedColor, Overlay.DrawingMode.PaintValue);
+            // Turned text draws nothing turned after it
+            box.VisionImage.Overlays.Default.AddText("T", new PointContour(5, 80), Rgb32Value.RedColor, new Overlay.OverlayTextOptions("Arial", 8) { Angle = 30 });
             box.VisionImage.Overlays["marks"].AddRectangle(new RectangleContour(60, 60, 10, 10), new Rgb32Value(0, 0, 255), Overlay.DrawingMode.PaintValue);
+            box.VisionImage.Overlays["marks"].AddRotatedRectangle(new RotatedRectangleContour(new PointContour(80, 30), 20, 10, 0), new Rgb32Value(0, 0, 255), Overlay.DrawingMode.PaintValue);
             box.Roi.Add(new LineContour(new PointContour(0, 90), new PointContour(100, 90)), Rgb32Value.GreenColor);
             // The upper half of the circle of radius 20 about (50, 50), drawn anticlockwise
             box.Roi.Add(new Arc1Contour(new PointContour(70, 50), new PointContour(50, 30), new PointContour(30, 50), Arc1Contour.ArcType.Three), Rgb32Value.GreenColor);
@@ -189,6 +192,7 @@ namespace VisionUI.Tests
                 Assert.Equal(Color.FromArgb(60, 60, 60).ToArgb(), shot.GetPixel(5, 5).ToArgb());
                 Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(50, 40).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(130, 130).ToArgb());
+                Assert.All(from x in Enumerable.Range(143, 35) from y in Enumerable.Range(53, 15) select shot.GetPixel(x, y).ToArgb(), c => Assert.Equal(Color.Blue.ToArgb(), c));
                 Assert.Contains(Enumerable.Range(178, 5), y => shot.GetPixel(100, y).ToArgb() == Color.Lime.ToArgb());
                 Assert.Equal(Color.FromArgb(60, 60, 60).ToArgb(), shot.GetPixel(100, 170).ToArgb());
                 Assert.Contains(Enumerable.Range(56, 8), y => shot.GetPixel(100, y).ToArgb() == Color.Lime.ToArgb());
@@ -234,6 +238,20 @@ namespace VisionUI.Tests
             box.Invalidated += (sender, e) => repaints++;
             box.Move(150, 150);
             Assert.True(repaints > 0);
+        }
+
+        [Fact]
+        public void A_hovered_oval_is_highlighted_on_its_own_outline()
+        {
+            var box = Viewer();
+            box.Roi.Add(new OvalContour(50, 50, 40, 20));
+            box.Move(140, 100);
+            using (var shot = new Bitmap(200, 200))
+            {
+                box.DrawToBitmap(shot, new Rectangle(0, 0, 200, 200));
+                Assert.Contains(from x in Enumerable.Range(96, 9) from y in Enumerable.Range(117, 6) select shot.GetPixel(x, y).ToArgb(), c => c != Color.FromArgb(60, 60, 60).ToArgb());
+                Assert.Equal(Color.FromArgb(60, 60, 60).ToArgb(), shot.GetPixel(100, 139).ToArgb());
+            }
         }
 
         [Fact]

@@ -1930,7 +1930,7 @@ namespace Emgu.CV.UI.Overlay
                     case DrawingMode.PaintValue:
                         using (System.Drawing.SolidBrush sb = new System.Drawing.SolidBrush(Overlay.color.Color))
                         {
-                            ImageViewer.Graphics.FillPolygon(sb, pts.ToArray());
+                            ImageViewer.Graphics.FillPolygon(sb, pts.GetRange(0, 4).ToArray());
                         }
                         break;
                 }
@@ -2562,6 +2562,7 @@ namespace Emgu.CV.UI.Overlay
                 {
                     p.X = Poi.X;
                     p.Y = Poi.Y;
+                    System.Drawing.Drawing2D.GraphicsState state = ImageViewer.Graphics.Save(); //Keep the transform of the later overlays
                     ImageViewer.Graphics.TranslateTransform(p.X, p.Y); //Replacement transform matrix
                     ImageViewer.Graphics.RotateTransform(Overlay.options.Angle); //Change the drawing surface by angle degrees
                     p.X = 0;
@@ -2621,6 +2622,7 @@ namespace Emgu.CV.UI.Overlay
                         sbb.Dispose();
                     }
                     ImageViewer.Graphics.DrawString(Overlay.Text, font, sb, p, format); // Draws a string in the specified position on the drawing surface using the specified brush
+                    ImageViewer.Graphics.Restore(state);
                 }
             }
         }
@@ -2712,7 +2714,7 @@ namespace Emgu.CV.UI.Overlay
             for (float Angle = 0; Angle <= 360; Angle += AngleIncrement)
             {
                 float x = (Oval.Center.X + Oval.Width / 2 * (float)Math.Sin(Angle / 57.29577951308232));
-                float y = Oval.Center.Y + Oval.Width / 2 * (float)Math.Cos(Angle / 57.29577951308232);
+                float y = Oval.Center.Y + Oval.Height / 2 * (float)Math.Cos(Angle / 57.29577951308232);
 
                 RGB.Add(ImageViewer.VisionImage.GetPixel(x, y).Color.ReversibleColor.Color);
             }
@@ -2727,7 +2729,7 @@ namespace Emgu.CV.UI.Overlay
             {
                 float Scale = (float)(1 / ImageViewer.ZoomScale);
                 float x = (Oval.Center.X + Oval.Width / 2 * (float)Math.Sin(Angle / 57.29577951308232)) - Scale / 2;
-                float y = Oval.Center.Y + Oval.Width / 2 * (float)Math.Cos(Angle / 57.29577951308232) - Scale / 2;
+                float y = Oval.Center.Y + Oval.Height / 2 * (float)Math.Cos(Angle / 57.29577951308232) - Scale / 2;
 
                 using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[(int)(Angle / AngleIncrement)]))
                 {
@@ -2774,8 +2776,8 @@ namespace Emgu.CV.UI.Overlay
             List<System.Drawing.Color> RGB = new List<System.Drawing.Color>();
             for (float Angle = (float)ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
             {
-                float x = (float)(ab.center.X + ab.radius * Math.Sin(Angle / 57.29577951308232));
-                float y = (float)(ab.center.Y + ab.radius * Math.Cos(Angle / 57.29577951308232));
+                float x = (float)(ab.center.X + ab.radius * Math.Cos(Angle / 57.29577951308232));
+                float y = (float)(ab.center.Y + ab.radius * Math.Sin(Angle / 57.29577951308232));
 
                 RGB.Add(ImageViewer.VisionImage.GetPixel(x, y).Color.ReversibleColor.Color);
             }
@@ -2790,8 +2792,8 @@ namespace Emgu.CV.UI.Overlay
             for (float Angle = (float)ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
             {
                 float Scale = (float)(1 / ImageViewer.ZoomScale);
-                float x = (float)(ab.center.X + ab.radius * Math.Sin(Angle / 57.29577951308232)) - Scale / 2;
-                float y = (float)(ab.center.Y + ab.radius * Math.Cos(Angle / 57.29577951308232)) - Scale / 2;
+                float x = (float)(ab.center.X + ab.radius * Math.Cos(Angle / 57.29577951308232)) - Scale / 2;
+                float y = (float)(ab.center.Y + ab.radius * Math.Sin(Angle / 57.29577951308232)) - Scale / 2;
                 using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[(int)((Angle - (float)ab.startAng) / AngleIncrement)]))
                 {
                     ImageViewer.Graphics.FillRectangle(solidBrush, new System.Drawing.RectangleF(x, y, Scale, Scale));
