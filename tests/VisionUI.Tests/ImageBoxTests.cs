@@ -244,6 +244,8 @@ namespace VisionUI.Tests
         public void A_hovered_oval_is_highlighted_on_its_own_outline()
         {
             var box = Viewer();
+            Assert.Equal(96.88, new OvalContour(50, 50, 40, 20).Length, 2);
+            Assert.Equal(80, new OvalContour(50, 50, 40, 0).Length, 0);
             box.Roi.Add(new OvalContour(50, 50, 40, 20));
             box.Move(140, 100);
             using (var shot = new Bitmap(200, 200))
@@ -288,6 +290,26 @@ namespace VisionUI.Tests
             box.Drag(60, 80, 40, 60);
             Assert.Equal(new[] { 50f, 30f }, new[] { r.Width, r.Height });
             At(r.Center, 45, 45);
+            // The left lower corner taken above the top edge becomes the left upper one; the right lower corner stays
+            box.Move(40, 120).Down(40, 120).Move(50, 58).Move(50, 40).Up(50, 40);
+            Assert.Equal(new[] { 45f, 10f }, new[] { r.Width, r.Height });
+            At(r.Center, 47.5f, 25);
+            // Turned a quarter, it is bounded by its corners
+            r.Angle = 90;
+            RectangleContour bounds = r.GetBoundingRectangle();
+            Assert.Equal(10, bounds.Width, 3);
+            Assert.Equal(45, bounds.Height, 3);
+        }
+
+        [Fact]
+        public void An_arc_start_dragged_round_past_the_left_keeps_the_end()
+        {
+            var box = Viewer();
+            box.Roi.Add(new ArcContour(new PointContour(50, 50), 20, 170, 20));
+            var arc = (ArcContour)box.Roi[0].Shape;
+            box.Drag(61, 107, 60, 97);
+            Assert.Equal(190, ((arc.StartAngle + arc.SweepAngle) % 360 + 360) % 360, 0);
+            Assert.InRange(arc.SweepAngle, 5, 7);
         }
 
         [Fact]

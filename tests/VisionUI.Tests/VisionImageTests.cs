@@ -235,6 +235,23 @@ namespace VisionUI.Tests
         }
 
         [Fact]
+        public void A_cloned_shape_keeps_its_kind_and_moves_apart_from_the_original()
+        {
+            var pts = new[] { new PointContour(10, 10), new PointContour(40, 10), new PointContour(40, 30) };
+            foreach (OpenClosedContour shape in new OpenClosedContour[] { new PolygonContour(pts), new PolylineContour(pts), new CurveContour(pts), new FreehandLineContour(pts), new FreehandRegionContour(pts) })
+            {
+                var clone = (OpenClosedContour)shape.Clone();
+                clone.Move(5, 5);
+                Assert.Equal(10, shape.Points[0].X);
+                Assert.Equal(15, clone.Points[0].X);
+            }
+            var mark = (PositioningContour)new PositioningContour(20, 30, 15, 150).Clone();
+            Assert.Equal(new[] { 20f, 30f, 15f, 150f }, new[] { mark.X, mark.Y, mark.Radius, mark.LineLength });
+            var arrow = new LineContour(new PointContour(0, 0), new PointContour(5, 5), LineContour.LineType.DragStartArrow);
+            Assert.Equal(LineContour.LineType.DragStartArrow, ((LineContour)arrow.Clone()).Type);
+        }
+
+        [Fact]
         public void A_serialized_image_keeps_its_pixels_and_takes_overlays_after_the_trip()
         {
             // Shapes hold a WPF member (PointContour.ToVector3D) that Mono cannot load, so the overlay sent is a bitmap

@@ -310,7 +310,7 @@ namespace Emgu.CV.UI.Overlay
             double b = height / 2d;
             double h = Math.Pow((a - b), 2d) / Math.Pow(a + b, 2d);
 
-            return Math.PI * (a + b) * (1 + (15 * Math.Pow(h, 2) / (16 * (1 - h))));
+            return Math.PI * (a + b) * (1 + 3 * h / (10 + Math.Sqrt(4 - 3 * h)));
         }
     }
 }

@@ -374,7 +374,7 @@ namespace Emgu.CV.UI.Overlay
 		public PolygonContour(PolygonContour Polygon)
 		{
 			this.Points.Clear();
-			this.Points.AddRange(Polygon.Points);
+			this.Points.AddRange(Polygon.Points.ConvertAll(p => new PointContour(p)));
 		}
 		#endregion
 
@@ -552,7 +552,7 @@ namespace Emgu.CV.UI.Overlay
 		public PolylineContour(PolylineContour Polyline)
 		{
 			this.Points.Clear();
-			this.Points.AddRange(Polyline.Points);
+			this.Points.AddRange(Polyline.Points.ConvertAll(p => new PointContour(p)));
 		}
 		#endregion
 
@@ -768,6 +768,11 @@ namespace Emgu.CV.UI.Overlay
 					_LineLength = value;
 				}
 			}
+		}
+
+		public override object Clone()
+		{
+			return new PositioningContour(X, Y, C, Radius, LineLength);
 		}
 
 		/// <summary>

@@ -837,7 +837,7 @@ namespace Emgu.CV.UI.Overlay
 
         public override object Clone()
         {
-            return new LineContour(this);
+            return new LineContour(this, Type);
         }
 
         public override string ToString()

@@ -247,7 +247,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     else
                     {
-                        arc.SweepAngle -= (float)(360 - curangle - arc.StartAngle);
+                        arc.SweepAngle -= (float)(curangle - arc.StartAngle - Math.Sign(curangle - arc.StartAngle) * 360);
                     }
                     arc.SweepAngle = arc.SweepAngle % 360;
                     arc.StartAngle = (float)curangle;

@@ -51,7 +51,7 @@ namespace Emgu.CV.UI.Overlay
         public CurveContour(CurveContour Curve)
         {
             Points.Clear();
-            Points.AddRange(Curve.Points);
+            Points.AddRange(Curve.Points.ConvertAll(p => new PointContour(p)));
         }
 
         public override void Move(float dx, float dy)

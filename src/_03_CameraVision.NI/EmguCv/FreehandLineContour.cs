@@ -51,7 +51,7 @@ namespace Emgu.CV.UI.Overlay
         public FreehandLineContour(FreehandLineContour FreehandLine)
         {
             Points.Clear();
-            Points.AddRange(FreehandLine.Points);
+            Points.AddRange(FreehandLine.Points.ConvertAll(p => new PointContour(p)));
         }
 
         public override void Move(float dx, float dy)

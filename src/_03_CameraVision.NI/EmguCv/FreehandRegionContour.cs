@@ -52,7 +52,7 @@ namespace Emgu.CV.UI.Overlay
         public FreehandRegionContour(FreehandRegionContour FreehandRegion)
         {
             Points.Clear();
-            Points.AddRange(FreehandRegion.Points);
+            Points.AddRange(FreehandRegion.Points.ConvertAll(p => new PointContour(p)));
         }
 
         public override void Move(float dx, float dy)

@@ -224,7 +224,8 @@ namespace Emgu.CV.UI.Overlay
         /// <returns>返回值</returns>
         public RectangleContour GetBoundingRectangle()
         {
-            return new RectangleContour() { Center = { X = Center.X, Y = Center.Y }, Width = Width, Height = Height };
+            double a = Angle / 57.2957795130823;
+            return new RectangleContour() { Center = { X = Center.X, Y = Center.Y }, Width = (float)(Math.Abs(Width * Math.Cos(a)) + Math.Abs(Height * Math.Sin(a))), Height = (float)(Math.Abs(Width * Math.Sin(a)) + Math.Abs(Height * Math.Cos(a))) };
         }
         /// <summary>
         /// 拷贝
@@ -500,7 +501,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     if (In & Out)
                     {
-                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.RightUp);
+                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.LeftUp);
                     }
                     else if (Out)
                     {
@@ -549,7 +550,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     else if (In)
                     {
-                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.RightUp);
+                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.LeftUp);
                     }
                     else
                     {

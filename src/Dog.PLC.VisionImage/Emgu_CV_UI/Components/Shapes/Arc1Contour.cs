@@ -388,7 +388,7 @@ namespace Emgu.CV.UI.Overlay
                 float sweepingAngle = angle1 + angle2;
                 sweepAngle = sweepingAngle * 57.29578f;
                 arcLength = sweepingAngle * radius;
-                startAng = CalculateAngle(A);
+                startAng = CalculateAngle(A - center);
                 IsClockwise = IsPointsArcDirectionClockwise(A, B, C);
                 return true;
             }
@@ -443,12 +443,12 @@ namespace Emgu.CV.UI.Overlay
                 float n = (x1 * x1) + (y1 * y1) + (z1 * z1) - (x3 * x3) - (y3 * y3) - (z3 * z3);
                 // Calculate our position. We assume that none of the coefficient
                 // matrices have determinants of zero
-                float x = -((b * i * n) - (b * m * j) - (h * d * n) + (h * m * d) + (l * d * j) - (l * i * d))
+                float x = -((b * i * n) - (b * m * j) - (h * c * n) + (h * m * d) + (l * c * j) - (l * i * d))
                           /
-                          ((a * h * m) - (a * l * i) - (g * b * m) + (g * l * b) + (k * b * i) - (k * h * b));
-                float y = ((a * i * n) - (a * m * j) - (g * d * n) + (g * m * d) + (k * d * j) - (k * i * d))
+                          ((a * h * m) - (a * l * i) - (g * b * m) + (g * l * c) + (k * b * i) - (k * h * c));
+                float y = ((a * i * n) - (a * m * j) - (g * c * n) + (g * m * d) + (k * c * j) - (k * i * d))
                           /
-                          ((a * h * m) - (a * l * i) - (g * b * m) + (g * l * b) + (k * b * i) - (k * h * b));
+                          ((a * h * m) - (a * l * i) - (g * b * m) + (g * l * c) + (k * b * i) - (k * h * c));
                 center = new PointContour(x, y, PointContour.PointSymbolType.Cross);
                 radius = (float)(A - center).ToVector3D.Length;
                 return true;
