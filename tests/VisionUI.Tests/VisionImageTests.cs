@@ -249,6 +249,8 @@ namespace VisionUI.Tests
             Assert.Equal(new[] { 20f, 30f, 15f, 150f }, new[] { mark.X, mark.Y, mark.Radius, mark.LineLength });
             var arrow = new LineContour(new PointContour(0, 0), new PointContour(5, 5), LineContour.LineType.DragStartArrow);
             Assert.Equal(LineContour.LineType.DragStartArrow, ((LineContour)arrow.Clone()).Type);
+            var arc = new Arc1Contour(new PointContour(70, 50), new PointContour(50, 50), new PointContour(50, 70), Arc1Contour.ArcType.Center, Arc_Dir.逆时针);
+            Assert.Equal(Arc_Dir.逆时针, ((Arc1Contour)arc.Clone()).ArcDir);
         }
 
         [Fact]

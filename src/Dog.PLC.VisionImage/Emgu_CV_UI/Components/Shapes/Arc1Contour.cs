@@ -61,6 +61,8 @@ namespace Emgu.CV.UI.Overlay
             this.MidPoint.Y = Arc.MidPoint.Y;
             this.EndPoint.X = Arc.EndPoint.X;
             this.EndPoint.Y = Arc.EndPoint.Y;
+            this.Circle = Arc.Circle;
+            this.ArcDir = Arc.ArcDir;
         }
 
         public ArcInfo Info
