@@ -192,7 +192,7 @@ namespace Emgu.CV.UI
                         // 逐帧取出: 丢弃帧头前的杂散字节, 等待整帧到齐
                         while (CommBuffer.Count >= 8)
                         {
-                            var size = CommBuffer[0] == 0x02 ? BitConverter.ToInt32(CommBuffer.ToArray(), 4) + 11 : 0;
+                            var size = CommBuffer[0] == 0x02 ? BitConverter.ToInt32(CommBuffer.GetRange(4, 4).ToArray(), 0) + 11 : 0;
                             if (size < 11) { CommBuffer.RemoveAt(0); continue; }
                             if (CommBuffer.Count < size) break;
                             var frame = CommBuffer.GetRange(0, size).ToArray();
