@@ -116,15 +116,13 @@ namespace Emgu.CV.UI.Overlay
                 {
 
 
-                    PointF ImagePoint;
-                    ImagePoint = View.ImagePosition;
+                    PointF ImagePoint = View.ImagePosition;
                     PointContour TempPoint = new PointContour(ImagePoint.X, ImagePoint.Y, PointContour.PointSymbolType.Cross);
                     ((CurveContour)View.Roi.Items[View.Roi.Count - 1].EditObj.obj).Points.Add(TempPoint);
                 }
                 else //Create a new curve contour.
                 {
-                    PointF ImagePoint;
-                    ImagePoint = View.ImagePosition;
+                    PointF ImagePoint = View.ImagePosition;
 
                     CurveContour TempCurve = new CurveContour(new PointContour[] { new PointContour(ImagePoint.X, ImagePoint.Y, PointContour.PointSymbolType.Cross), new PointContour(ImagePoint.X, ImagePoint.Y, PointContour.PointSymbolType.Cross) });
 
@@ -158,12 +156,12 @@ namespace Emgu.CV.UI.Overlay
         internal static void MouseMoveSelection(Emgu.CV.UI.ImageBox View, int i)
         {
             PointF imagePoint = View.ImagePosition;
-            if (View.Roi.Items[i].EditObj.PosNum == 1)
+            if (View.Roi.Items[i].EditObj.PosNum == (int)PosType.Curve)
             {
                 View.Roi.Items[i].Shape.MoveTo(imagePoint.X, imagePoint.Y);
                 View.OnRoiChanged(View.Roi.Items[i], ROI.Contour.ContoursChangedAction.Change);
             }
-            else if (View.Roi.Items[i].EditObj.PosNum > 1)
+            else if (View.Roi.Items[i].EditObj.PosNum > (int)PosType.Curve)
             {
                 ((CurveContour)View.Roi.Items[i].EditObj.obj).Points[View.Roi.Items[i].EditObj.PosNum - 2] = new PointContour(imagePoint.X, imagePoint.Y, PointContour.PointSymbolType.Cross);
                 View.OnRoiChanged(View.Roi.Items[i], ROI.Contour.ContoursChangedAction.Change);
@@ -174,12 +172,12 @@ namespace Emgu.CV.UI.Overlay
         {
             //Adsorption effect
             View.Roi.Items[i].EditObj.PosNum = View.Roi.CheckDistance(i, Point);
-            if (View.Roi.Items[i].EditObj.PosNum == 1)
+            if (View.Roi.Items[i].EditObj.PosNum == (int)PosType.Curve)
             {
                 View.Cursor = Cursors.SizeAll;
                 OnRefresh = true;
             }
-            else if (View.Roi.Items[i].EditObj.PosNum > 1)
+            else if (View.Roi.Items[i].EditObj.PosNum > (int)PosType.Curve)
             {
                 View.Cursor = Cursors.Cross;
                 OnRefresh = true;

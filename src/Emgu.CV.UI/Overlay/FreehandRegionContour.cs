@@ -110,8 +110,7 @@ namespace Emgu.CV.UI.Overlay
             {
                 if (!View.Roi.IsAdding)
                 {
-                    PointF ImagePoint;
-                    ImagePoint = View.ImagePosition;
+                    PointF ImagePoint = View.ImagePosition;
                     //The first point is added.
                     PointContour TempPoint = new PointContour(ImagePoint.X, ImagePoint.Y, PointContour.PointSymbolType.Cross);
                     FreehandRegionContour FreehandRegion = new FreehandRegionContour();
@@ -158,13 +157,13 @@ namespace Emgu.CV.UI.Overlay
 
         internal static void MouseMoveSelection(Emgu.CV.UI.ImageBox View, int i)
         {
-            if (View.Roi.Items[i].EditObj.PosNum == 1)
+            if (View.Roi.Items[i].EditObj.PosNum == (int)PosType.FreehandRegion)
             {
                 PointF imagePoint = View.ImagePosition;
                 View.Roi.Items[i].Shape.MoveTo(imagePoint.X, imagePoint.Y);
                 View.OnRoiChanged(View.Roi.Items[i], ROI.Contour.ContoursChangedAction.Change);
             }
-            else if (View.Roi.Items[i].EditObj.PosNum > 1)
+            else if (View.Roi.Items[i].EditObj.PosNum > (int)PosType.FreehandRegion)
             {
                 FreehandRegionContour FreehandRegion = (FreehandRegionContour)View.Roi.Items[i].EditObj.obj;
                 PointF imagePoint = View.ImagePosition;
@@ -178,12 +177,12 @@ namespace Emgu.CV.UI.Overlay
             //Adsorption effect
             View.Roi.Items[i].EditObj.PosNum = View.Roi.CheckDistance(i, Point);
 
-            if (View.Roi.Items[i].EditObj.PosNum == 1)
+            if (View.Roi.Items[i].EditObj.PosNum == (int)PosType.FreehandRegion)
             {
                 View.Cursor = Cursors.SizeAll;
                 OnRefresh = true;
             }
-            else if (View.Roi.Items[i].EditObj.PosNum > 1)
+            else if (View.Roi.Items[i].EditObj.PosNum > (int)PosType.FreehandRegion)
             {
                 View.Cursor = Cursors.Cross;
                 OnRefresh = true;

@@ -637,7 +637,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     if (In)
                     {
-                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.BottomEdge - 2);
+                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.TopEdge);
                     }
                     else
                     {
@@ -664,7 +664,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     if (Out)
                     {
-                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.LeftEdge - 2);
+                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.RightEdge);
                     }
                     else
                     {
@@ -691,7 +691,7 @@ namespace Emgu.CV.UI.Overlay
                     }
                     if (Out)
                     {
-                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.RightEdge + 2);
+                        View.Roi.Items[i].EditObj.PosNum = ((int)PosType.LeftEdge);
                     }
                     else
                     {

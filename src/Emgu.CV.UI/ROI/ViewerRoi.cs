@@ -302,27 +302,27 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(Positioning.Point(PositioningContour.PosType.Center), Point) <= Positioning.Radius + 5)
                     {
                         // 拖拽整个实体
-                        return 1;
+                        return (int)PositioningContour.PosType.Center;
                     }
                     if (Main.GetDistance(Positioning.Point(PositioningContour.PosType.WidthRight), Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽宽度线结束点
-                        return 3;
+                        return (int)PositioningContour.PosType.WidthRight;
                     }
                     if (Main.GetDistance(Positioning.Point(PositioningContour.PosType.HeightUp), Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽高度线结束点
-                        return 4;
+                        return (int)PositioningContour.PosType.HeightUp;
                     }
                     if (CheckLine(Positioning.Line(PositioningContour.PosType.WidthEdge), Point))
                     {
                         // 拖拽整个宽度线
-                        return 6;
+                        return (int)PositioningContour.PosType.WidthEdge;
                     }
                     if (CheckLine(Positioning.Line(PositioningContour.PosType.HeightEdge), Point))
                     {
                         // 拖拽整个高度线
-                        return 7;
+                        return (int)PositioningContour.PosType.HeightEdge;
                     }
                     return 0;
                 }
@@ -350,24 +350,24 @@ namespace Emgu.CV.UI.ROI
                         if (Main.GetDistance(new PointContour(Line.End.X, Line.End.Y, PointContour.PointSymbolType.Cross), Point) <= 10 / ImageViewer.ZoomScale)
                         {
                             // 拖拽线的结束点
-                            return 2;
+                            return (int)LineContour.PosType.End;
                         }
                         return 0;
                     }
                     if (Main.GetDistance(Line.Start, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽实体
-                        return 1;
+                        return (int)LineContour.PosType.Start;
                     }
                     if (Main.GetDistance(Line.End, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽线的结束点
-                        return 2;
+                        return (int)LineContour.PosType.End;
                     }
                     if (CheckLine(Line, Point))
                     {
                         // 拖拽整条线
-                        return 3;
+                        return (int)LineContour.PosType.Line;
                     }
                     return 0;
                 }
@@ -400,7 +400,7 @@ namespace Emgu.CV.UI.ROI
                             if (CheckLine(LineTemp, Point))
                             {
                                 // 拖拽整个实体
-                                return 1;
+                                return (int)PolylineContour.PosType.Polyline;
                             }
                         }
                     }
@@ -440,7 +440,7 @@ namespace Emgu.CV.UI.ROI
                             if (CheckLine(LineTemp, Point))
                             {
                                 // 拖拽整个实体
-                                return 1;
+                                return (int)PolygonContour.PosType.Polygon;
                             }
                         }
                     }
@@ -475,7 +475,7 @@ namespace Emgu.CV.UI.ROI
                             if (CheckLine(LineTemp, Point))
                             {
                                 // 拖拽整个实体
-                                return 1;
+                                return (int)CurveContour.PosType.Curve;
                             }
                         }
                     }
@@ -490,7 +490,7 @@ namespace Emgu.CV.UI.ROI
                     // 拖拽整个圆弧
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)ArcContour.PosType.Center;
                     }
                     // 起点
                     ArcPoint.X = (float)(Arc.Center.X + Arc.Radius * Math.Cos(Arc.StartAngle / 57.29577951308232));
@@ -498,7 +498,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽起点
-                        return 2;
+                        return (int)ArcContour.PosType.Start;
                     }
                     // 终点
                     ArcPoint.X = (float)(Arc.Center.X + Arc.Radius * Math.Cos((Arc.StartAngle + Arc.SweepAngle) / 57.29577951308232));
@@ -506,7 +506,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽终点
-                        return 3;
+                        return (int)ArcContour.PosType.End;
                     }
                     // 圆弧上的每个点
                     if (Arc.Radius > 0)
@@ -520,7 +520,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽整个圆弧
-                                    return 1;
+                                    return (int)ArcContour.PosType.Center;
                                 }
                             }
                         }
@@ -533,7 +533,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽整个圆弧
-                                    return 1;
+                                    return (int)ArcContour.PosType.Center;
                                 }
                             }
                         }
@@ -545,15 +545,15 @@ namespace Emgu.CV.UI.ROI
                 {
                     if (Main.GetDistance(Arc1.StartPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)Arc1Contour.PosType.Start;
                     }
                     if (Main.GetDistance(Arc1.MidPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 2;
+                        return (int)Arc1Contour.PosType.Mid;
                     }
                     if (Main.GetDistance(Arc1.EndPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 3;
+                        return (int)Arc1Contour.PosType.End;
                     }
 
                     ArcPass pass = new ArcPass();
@@ -561,7 +561,7 @@ namespace Emgu.CV.UI.ROI
                     {
                         if (Main.GetDistance(pass.Center, Point) <= 10 / ImageViewer.ZoomScale)
                         {
-                            return 4;
+                            return (int)Arc1Contour.PosType.Center;
                         }
                     }
 
@@ -607,7 +607,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽整个圆弧
-                                    return 4;
+                                    return (int)Arc1Contour.PosType.Center;
                                 }
                             }
 
@@ -642,7 +642,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽整个圆弧
-                                    return 4;
+                                    return (int)Arc1Contour.PosType.Center;
                                 }
                             }
                         }
@@ -665,7 +665,7 @@ namespace Emgu.CV.UI.ROI
                                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                     {
                                         // 拖拽整个圆弧
-                                        return 4;
+                                        return (int)Arc1Contour.PosType.Center;
                                     }
                                 }
                             }
@@ -681,7 +681,7 @@ namespace Emgu.CV.UI.ROI
                                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                     {
                                         // 拖拽整个圆弧
-                                        return 4;
+                                        return (int)Arc1Contour.PosType.Center;
                                     }
                                 }
                             }
@@ -696,7 +696,7 @@ namespace Emgu.CV.UI.ROI
                     // 拖拽整个椭圆
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)OvalContour.PosType.Center;
                     }
                     // 左边点
                     ArcPoint.X = Oval.Center.X - Oval.Width / 2;
@@ -704,7 +704,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽长半轴
-                        return 6;
+                        return (int)OvalContour.PosType.Left;
                     }
                     // 右边点
                     ArcPoint.X = Oval.Center.X + Oval.Width / 2;
@@ -712,7 +712,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽长半轴
-                        return 7;
+                        return (int)OvalContour.PosType.Right;
                     }
                     // 上边点
                     ArcPoint.X = Oval.Center.X;
@@ -720,7 +720,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽短半轴
-                        return 8;
+                        return (int)OvalContour.PosType.Top;
                     }
                     // 下边点
                     ArcPoint.X = Oval.Center.X;
@@ -728,7 +728,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽短半轴
-                        return 9;
+                        return (int)OvalContour.PosType.Bottom;
                     }
                     // 椭圆上的每个点
                     if (Oval.Width > 0 && Oval.Height > 0)
@@ -739,7 +739,7 @@ namespace Emgu.CV.UI.ROI
                             if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                             {
                                 // 拖拽整个圆弧
-                                return 1;
+                                return (int)OvalContour.PosType.Center;
                             }
                         }
                     }
@@ -767,7 +767,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽平均弧
-                        return 10;
+                        return (int)AnnulusContour.PosType.Mid;
                     }
 
                     ArcPoint.X = (float)(Annulus.Center.X + Annulus.OuterRadius * Math.Cos(Annulus.StartAngle / 57.29577951308232));
@@ -775,14 +775,14 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽大半径开始角度
-                        return 6;
+                        return (int)AnnulusContour.PosType.OuterStart;
                     }
                     ArcPoint.X = (float)(Annulus.Center.X + Annulus.OuterRadius * Math.Cos(Annulus.EndAngle / 57.29577951308232));
                     ArcPoint.Y = (float)(Annulus.Center.Y + Annulus.OuterRadius * Math.Sin(Annulus.EndAngle / 57.29577951308232));
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽大半径结束角度
-                        return 7;
+                        return (int)AnnulusContour.PosType.OuterEnd;
                     }
 
                     ArcPoint.X = (float)(Annulus.Center.X + Annulus.InnerRadius * Math.Cos(Annulus.StartAngle / 57.29577951308232));
@@ -790,14 +790,14 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽小半径开始角度
-                        return 4;
+                        return (int)AnnulusContour.PosType.InnerStart;
                     }
                     ArcPoint.X = (float)(Annulus.Center.X + Annulus.InnerRadius * Math.Cos(Annulus.EndAngle / 57.29577951308232));
                     ArcPoint.Y = (float)(Annulus.Center.Y + Annulus.InnerRadius * Math.Sin(Annulus.EndAngle / 57.29577951308232));
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽小半径结束角度
-                        return 5;
+                        return (int)AnnulusContour.PosType.InnerEnd;
                     }
 
                     ArcPoint.X = Annulus.Center.X;
@@ -805,17 +805,17 @@ namespace Emgu.CV.UI.ROI
                     // 拖拽整个圆环
                     if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)AnnulusContour.PosType.Center;
                     }
                     // 拖拽起始线
                     if (CheckLine(Annulus.StartLine, Point))
                     {
-                        return 2;
+                        return (int)AnnulusContour.PosType.StartLine;
                     }
                     // 拖拽结束线
                     if (CheckLine(Annulus.EndLine, Point))
                     {
-                        return 3;
+                        return (int)AnnulusContour.PosType.EndLine;
                     }
 
                     // 小半径线上的点
@@ -830,7 +830,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽小半径线
-                                    return 8;
+                                    return (int)AnnulusContour.PosType.Inner;
                                 }
                             }
                         }
@@ -843,7 +843,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽小半径线
-                                    return 8;
+                                    return (int)AnnulusContour.PosType.Inner;
                                 }
                             }
                         }
@@ -856,7 +856,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽小半径线
-                                    return 8;
+                                    return (int)AnnulusContour.PosType.Inner;
                                 }
                             }
                         }
@@ -874,7 +874,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽大半径线
-                                    return 9;
+                                    return (int)AnnulusContour.PosType.Outer;
                                 }
                             }
                         }
@@ -887,7 +887,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽大半径线
-                                    return 9;
+                                    return (int)AnnulusContour.PosType.Outer;
                                 }
                             }
                         }
@@ -900,7 +900,7 @@ namespace Emgu.CV.UI.ROI
                                 if (Main.GetDistance(ArcPoint, Point) <= 10 / ImageViewer.ZoomScale)
                                 {
                                     // 拖拽大半径线
-                                    return 9;
+                                    return (int)AnnulusContour.PosType.Outer;
                                 }
                             }
                         }
@@ -916,7 +916,7 @@ namespace Emgu.CV.UI.ROI
                     // 左上
                     if (Main.GetDistance(Point_t, Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)RectangleContour.PosType.LeftUp;
                     }
                     // 右上
                     Point_t.X = Rectangle.Left + Rectangle.Width;
@@ -924,7 +924,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(Point_t, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽右上
-                        return 2;
+                        return (int)RectangleContour.PosType.RightUp;
                     }
                     // 右下
                     Point_t.X = Rectangle.Left + Rectangle.Width;
@@ -932,7 +932,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(Point_t, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽右下
-                        return 3;
+                        return (int)RectangleContour.PosType.RightDown;
                     }
                     // 左下
                     Point_t.X = Rectangle.Left;
@@ -940,7 +940,7 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(Point_t, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽左下
-                        return 4;
+                        return (int)RectangleContour.PosType.LeftDown;
                     }
                     // 拖拽中点
                     Point_t.X = Rectangle.Center.X;
@@ -948,31 +948,31 @@ namespace Emgu.CV.UI.ROI
                     if (Main.GetDistance(Point_t, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽中点
-                        return 5;
+                        return (int)RectangleContour.PosType.Center;
                     }
                     // 拖拽上边线
                     Line_t = Rectangle.Line(RectangleContour.PosType.TopEdge);
                     if (CheckLine(Line_t, Point))
                     {
-                        return 6;
+                        return (int)RectangleContour.PosType.TopEdge;
                     }
                     // 拖拽右边线
                     Line_t = Rectangle.Line(RectangleContour.PosType.RightEdge);
                     if (CheckLine(Line_t, Point))
                     {
-                        return 7;
+                        return (int)RectangleContour.PosType.RightEdge;
                     }
                     // 拖拽下边线
                     Line_t = Rectangle.Line(RectangleContour.PosType.BottomEdge);
                     if (CheckLine(Line_t, Point))
                     {
-                        return 8;
+                        return (int)RectangleContour.PosType.BottomEdge;
                     }
                     // 拖拽左边线
                     Line_t = Rectangle.Line(RectangleContour.PosType.LeftEdge);
                     if (CheckLine(Line_t, Point))
                     {
-                        return 9;
+                        return (int)RectangleContour.PosType.LeftEdge;
                     }
                     return 0;
                 }
@@ -982,59 +982,59 @@ namespace Emgu.CV.UI.ROI
                 {
                     if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.LeftUp, 1), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 1;
+                        return (int)RotatedRectangleContour.PosType.LeftUp;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.RightUp, 1), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 2;
+                        return (int)RotatedRectangleContour.PosType.RightUp;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.RightDown, 1), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 3;
+                        return (int)RotatedRectangleContour.PosType.RightDown;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.LeftDown, 1), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 4;
+                        return (int)RotatedRectangleContour.PosType.LeftDown;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.WidthLeft, (float)ImageViewer.ZoomScale), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 5;
+                        return (int)RotatedRectangleContour.PosType.WidthLeft;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.WidthRight, (float)ImageViewer.ZoomScale), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 6;
+                        return (int)RotatedRectangleContour.PosType.WidthRight;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.HeightUp, (float)ImageViewer.ZoomScale), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 7;
+                        return (int)RotatedRectangleContour.PosType.HeightUp;
                     }
                     else if (Main.GetDistance(RotatedRectangle.Point(RotatedRectangleContour.PosType.HeightDown, (float)ImageViewer.ZoomScale), Point) <= 10 / ImageViewer.ZoomScale)
                     {
-                        return 8;
+                        return (int)RotatedRectangleContour.PosType.HeightDown;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.TopEdge, 1), Point))
                     {
-                        return 9;
+                        return (int)RotatedRectangleContour.PosType.TopEdge;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.RightEdge, 1), Point))
                     {
-                        return 10;
+                        return (int)RotatedRectangleContour.PosType.RightEdge;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.BottomEdge, 1), Point))
                     {
-                        return 11;
+                        return (int)RotatedRectangleContour.PosType.BottomEdge;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.LeftEdge, 1), Point))
                     {
-                        return 12;
+                        return (int)RotatedRectangleContour.PosType.LeftEdge;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.WidthEdge, 1), Point))
                     {
-                        return 13;
+                        return (int)RotatedRectangleContour.PosType.WidthEdge;
                     }
                     else if (CheckLine(RotatedRectangle.Line(RotatedRectangleContour.PosType.HeightEdge, 1), Point))
                     {
-                        return 14;
+                        return (int)RotatedRectangleContour.PosType.HeightEdge;
                     }
                     return 0;
                 }
@@ -1050,7 +1050,7 @@ namespace Emgu.CV.UI.ROI
                             if (Main.GetDistance(FreehandRegion.Points[i], Point) <= 10 / ImageViewer.ZoomScale)
                             {
                                 // 拖拽某个点
-                                return 1;
+                                return (int)FreehandRegionContour.PosType.FreehandRegion;
                             }
                         }
                     }
@@ -1084,7 +1084,7 @@ namespace Emgu.CV.UI.ROI
                             if (CheckLine(LineTemp, Point))
                             {
                                 // 拖拽整个自由形状线
-                                return 1;
+                                return (int)FreehandLineContour.PosType.FreehandLine;
                             }
                         }
                     }
@@ -1132,7 +1132,7 @@ namespace Emgu.CV.UI.ROI
                 LineContour Line = Items[Num].Shape as LineContour;
                 if (Line != null)
                 {
-                    if (Items[Num].EditObj.PosNum != 2)
+                    if (Items[Num].EditObj.PosNum != (int)LineContour.PosType.End)
                     {
                         tPoint = ToRegion(Line.Start);
                     }
@@ -1146,11 +1146,11 @@ namespace Emgu.CV.UI.ROI
                 PolylineContour Polyline = Items[Num].Shape as PolylineContour;
                 if (Polyline != null)
                 {
-                    if (Items[Num].EditObj.PosNum == 1)
+                    if (Items[Num].EditObj.PosNum == (int)PolylineContour.PosType.Polyline)
                     {
                         tPoint = ToRegion(Polyline.Points[0]);
                     }
-                    else if (Items[Num].EditObj.PosNum > 1)
+                    else if (Items[Num].EditObj.PosNum > (int)PolylineContour.PosType.Polyline)
                     {
                         tPoint = ToRegion(Polyline.Points[Items[Num].EditObj.PosNum - 2]);
                     }
@@ -1160,11 +1160,11 @@ namespace Emgu.CV.UI.ROI
                 PolygonContour Polygon = Items[Num].Shape as PolygonContour;
                 if (Polygon != null)
                 {
-                    if (Items[Num].EditObj.PosNum == 1)
+                    if (Items[Num].EditObj.PosNum == (int)PolygonContour.PosType.Polygon)
                     {
                         tPoint = ToRegion(Polygon.Points[0]);
                     }
-                    else if (Items[Num].EditObj.PosNum > 1)
+                    else if (Items[Num].EditObj.PosNum > (int)PolygonContour.PosType.Polygon)
                     {
                         tPoint = ToRegion(Polygon.Points[Items[Num].EditObj.PosNum - 2]);
                     }
@@ -1174,11 +1174,11 @@ namespace Emgu.CV.UI.ROI
                 CurveContour Curve = Items[Num].Shape as CurveContour;
                 if (Curve != null)
                 {
-                    if (Items[Num].EditObj.PosNum == 1)
+                    if (Items[Num].EditObj.PosNum == (int)CurveContour.PosType.Curve)
                     {
                         tPoint = ToRegion(Curve.Points[0]);
                     }
-                    else if (Items[Num].EditObj.PosNum > 1)
+                    else if (Items[Num].EditObj.PosNum > (int)CurveContour.PosType.Curve)
                     {
                         tPoint = ToRegion(Curve.Points[Items[Num].EditObj.PosNum - 2]);
                     }
@@ -1406,11 +1406,11 @@ namespace Emgu.CV.UI.ROI
                 FreehandRegionContour FreehandRegion = Items[Num].Shape as FreehandRegionContour;
                 if (FreehandRegion != null)
                 {
-                    if (Items[Num].EditObj.PosNum == 1)
+                    if (Items[Num].EditObj.PosNum == (int)FreehandRegionContour.PosType.FreehandRegion)
                     {
                         tPoint = ToRegion(FreehandRegion.Points[0]);
                     }
-                    else if (Items[Num].EditObj.PosNum > 1)
+                    else if (Items[Num].EditObj.PosNum > (int)FreehandRegionContour.PosType.FreehandRegion)
                     {
                         tPoint = ToRegion(FreehandRegion.Points[Items[Num].EditObj.PosNum - 2]);
                     }
@@ -1421,11 +1421,11 @@ namespace Emgu.CV.UI.ROI
                 FreehandLineContour FreehandLine = Items[Num].Shape as FreehandLineContour;
                 if (FreehandLine != null)
                 {
-                    if (Items[Num].EditObj.PosNum == 1)
+                    if (Items[Num].EditObj.PosNum == (int)FreehandLineContour.PosType.FreehandLine)
                     {
                         tPoint = ToRegion(FreehandLine.Points[0]);
                     }
-                    else if (Items[Num].EditObj.PosNum > 1)
+                    else if (Items[Num].EditObj.PosNum > (int)FreehandLineContour.PosType.FreehandLine)
                     {
                         tPoint = ToRegion(FreehandLine.Points[Items[Num].EditObj.PosNum - 2]);
                     }
