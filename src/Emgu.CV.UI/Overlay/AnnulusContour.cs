@@ -37,9 +37,7 @@ namespace Emgu.CV.UI.Overlay
             }
             set
             {
-                float num = this._InnerRadius;
-                float num2 = value;
-                if (num != num2)
+                if (this._InnerRadius != value)
                 {
                     if (value < this.OuterRadius - 5f)
                     {
@@ -56,9 +54,7 @@ namespace Emgu.CV.UI.Overlay
             }
             set
             {
-                float num = this._OuterRadius;
-                float num2 = value;
-                if (num != num2)
+                if (this._OuterRadius != value)
                 {
                     if (value > this.InnerRadius + 5f)
                     {
@@ -75,9 +71,7 @@ namespace Emgu.CV.UI.Overlay
             }
             set
             {
-                float num = this._StartAngle;
-                float num2 = value;
-                if (num != num2)
+                if (this._StartAngle != value)
                 {
                     this._StartAngle = value;
                 }
@@ -91,9 +85,7 @@ namespace Emgu.CV.UI.Overlay
             }
             set
             {
-                float num = this._EndAngle;
-                float num2 = value;
-                if (num != num2)
+                if (this._EndAngle != value)
                 {
                     this._EndAngle = value;
                 }
@@ -157,9 +149,7 @@ namespace Emgu.CV.UI.Overlay
         }
         public override object Clone()
         {
-            object result;
-            result = new AnnulusContour(this);
-            return result;
+            return new AnnulusContour(this);
         }
         public override string ToString()
         {
@@ -170,10 +160,10 @@ namespace Emgu.CV.UI.Overlay
             get
             {
                 LineContour result = new LineContour();
-                result.Start.X = (float)((double)this.Center.X + (double)this.InnerRadius * Math.Cos((double)this.StartAngle / 57.29577951308232));
-                result.Start.Y = (float)((double)this.Center.Y + (double)this.InnerRadius * Math.Sin((double)this.StartAngle / 57.29577951308232));
-                result.End.X = (float)((double)this.Center.X + (double)this.OuterRadius * Math.Cos((double)this.StartAngle / 57.29577951308232));
-                result.End.Y = (float)((double)this.Center.Y + (double)this.OuterRadius * Math.Sin((double)this.StartAngle / 57.29577951308232));
+                result.Start.X = (float)(this.Center.X + this.InnerRadius * Math.Cos(this.StartAngle / 57.29577951308232));
+                result.Start.Y = (float)(this.Center.Y + this.InnerRadius * Math.Sin(this.StartAngle / 57.29577951308232));
+                result.End.X = (float)(this.Center.X + this.OuterRadius * Math.Cos(this.StartAngle / 57.29577951308232));
+                result.End.Y = (float)(this.Center.Y + this.OuterRadius * Math.Sin(this.StartAngle / 57.29577951308232));
                 return result;
             }
         }
@@ -182,10 +172,10 @@ namespace Emgu.CV.UI.Overlay
             get
             {
                 LineContour result = new LineContour();
-                result.Start.X = (float)((double)this.Center.X + (double)this.InnerRadius * Math.Cos((double)this.EndAngle / 57.29577951308232));
-                result.Start.Y = (float)((double)this.Center.Y + (double)this.InnerRadius * Math.Sin((double)this.EndAngle / 57.29577951308232));
-                result.End.X = (float)((double)this.Center.X + (double)this.OuterRadius * Math.Cos((double)this.EndAngle / 57.29577951308232));
-                result.End.Y = (float)((double)this.Center.Y + (double)this.OuterRadius * Math.Sin((double)this.EndAngle / 57.29577951308232));
+                result.Start.X = (float)(this.Center.X + this.InnerRadius * Math.Cos(this.EndAngle / 57.29577951308232));
+                result.Start.Y = (float)(this.Center.Y + this.InnerRadius * Math.Sin(this.EndAngle / 57.29577951308232));
+                result.End.X = (float)(this.Center.X + this.OuterRadius * Math.Cos(this.EndAngle / 57.29577951308232));
+                result.End.Y = (float)(this.Center.Y + this.OuterRadius * Math.Sin(this.EndAngle / 57.29577951308232));
                 return result;
             }
         }
@@ -214,38 +204,26 @@ namespace Emgu.CV.UI.Overlay
             {
                 case AnnulusContour.PosType.InnerStart:
                     {
-                        PointContour pointContour = new PointContour();
-                        pointContour.X = annulusContour.Center.X + annulusContour.InnerRadius * (float)Math.Cos((double)annulusContour.StartAngle / 57.29577951308232);
-                        pointContour.Y = annulusContour.Center.Y + annulusContour.InnerRadius * (float)Math.Sin((double)annulusContour.StartAngle / 57.29577951308232);
-                        View.Roi.InitPoint.X = pointContour.X;
-                        View.Roi.InitPoint.Y = pointContour.Y;
+                        View.Roi.InitPoint.X = annulusContour.Center.X + annulusContour.InnerRadius * (float)Math.Cos(annulusContour.StartAngle / 57.29577951308232);
+                        View.Roi.InitPoint.Y = annulusContour.Center.Y + annulusContour.InnerRadius * (float)Math.Sin(annulusContour.StartAngle / 57.29577951308232);
                         break;
                     }
                 case AnnulusContour.PosType.InnerEnd:
                     {
-                        PointContour pointContour = new PointContour();
-                        pointContour.X = annulusContour.Center.X + annulusContour.InnerRadius * (float)Math.Cos((double)annulusContour.EndAngle / 57.29577951308232);
-                        pointContour.Y = annulusContour.Center.Y + annulusContour.InnerRadius * (float)Math.Sin((double)annulusContour.EndAngle / 57.29577951308232);
-                        View.Roi.InitPoint.X = pointContour.X;
-                        View.Roi.InitPoint.Y = pointContour.Y;
+                        View.Roi.InitPoint.X = annulusContour.Center.X + annulusContour.InnerRadius * (float)Math.Cos(annulusContour.EndAngle / 57.29577951308232);
+                        View.Roi.InitPoint.Y = annulusContour.Center.Y + annulusContour.InnerRadius * (float)Math.Sin(annulusContour.EndAngle / 57.29577951308232);
                         break;
                     }
                 case AnnulusContour.PosType.OuterStart:
                     {
-                        PointContour pointContour = new PointContour();
-                        pointContour.X = annulusContour.Center.X + annulusContour.OuterRadius * (float)Math.Cos((double)annulusContour.StartAngle / 57.29577951308232);
-                        pointContour.Y = annulusContour.Center.Y + annulusContour.OuterRadius * (float)Math.Sin((double)annulusContour.StartAngle / 57.29577951308232);
-                        View.Roi.InitPoint.X = pointContour.X;
-                        View.Roi.InitPoint.Y = pointContour.Y;
+                        View.Roi.InitPoint.X = annulusContour.Center.X + annulusContour.OuterRadius * (float)Math.Cos(annulusContour.StartAngle / 57.29577951308232);
+                        View.Roi.InitPoint.Y = annulusContour.Center.Y + annulusContour.OuterRadius * (float)Math.Sin(annulusContour.StartAngle / 57.29577951308232);
                         break;
                     }
                 case AnnulusContour.PosType.OuterEnd:
                     {
-                        PointContour pointContour = new PointContour();
-                        pointContour.X = annulusContour.Center.X + annulusContour.OuterRadius * (float)Math.Cos((double)annulusContour.EndAngle / 57.29577951308232);
-                        pointContour.Y = annulusContour.Center.Y + annulusContour.OuterRadius * (float)Math.Sin((double)annulusContour.EndAngle / 57.29577951308232);
-                        View.Roi.InitPoint.X = pointContour.X;
-                        View.Roi.InitPoint.Y = pointContour.Y;
+                        View.Roi.InitPoint.X = annulusContour.Center.X + annulusContour.OuterRadius * (float)Math.Cos(annulusContour.EndAngle / 57.29577951308232);
+                        View.Roi.InitPoint.Y = annulusContour.Center.Y + annulusContour.OuterRadius * (float)Math.Sin(annulusContour.EndAngle / 57.29577951308232);
                         break;
                     }
                 case AnnulusContour.PosType.Center:
@@ -257,14 +235,12 @@ namespace Emgu.CV.UI.Overlay
                     break;
                 case AnnulusContour.PosType.StartLine:
                     {
-                        LineContour startLine = annulusContour.StartLine;
-                        View.Roi.InitLine = (LineContour)startLine.Clone();
+                        View.Roi.InitLine = (LineContour)annulusContour.StartLine.Clone();
                         break;
                     }
                 case AnnulusContour.PosType.EndLine:
                     {
-                        LineContour endLine = annulusContour.EndLine;
-                        View.Roi.InitLine = (LineContour)endLine.Clone();
+                        View.Roi.InitLine = (LineContour)annulusContour.EndLine.Clone();
                         break;
                     }
                 default:

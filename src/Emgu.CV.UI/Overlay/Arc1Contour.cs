@@ -100,10 +100,8 @@ namespace Emgu.CV.UI.Overlay
 
         public override void MoveTo(float dx, float dy)
         {
-            float x = 0f;
-            float y = 0f;
-            x = dx - this.StartPoint.X;
-            y = dy - this.StartPoint.Y;
+            float x = dx - this.StartPoint.X;
+            float y = dy - this.StartPoint.Y;
             this.StartPoint.X += x;
             this.StartPoint.Y += y;
             this.MidPoint.X += x;
@@ -355,16 +353,12 @@ namespace Emgu.CV.UI.Overlay
             
 
             // 创建旋转四元数
-            Quaternion rotationQuat = Quaternion.CreateFromAxisAngle(new Vector3(rotationAxis.X, rotationAxis.Y, rotationAxis.Z), (float)rotationAngle);
+            Quaternion rotationQuat = Quaternion.CreateFromAxisAngle(rotationAxis, (float)rotationAngle);
 
             // 将方向向量应用旋转
-            Vector3 rotationDirection = Vector3.Transform(new Vector3(direction.X, direction.Y, direction.Z), rotationQuat);
-            Vector3 v1;
-            v1.X = rotationDirection.X;
-            v1.Y = rotationDirection.Y;
-            v1.Z = rotationDirection.Z;
+            Vector3 rotationDirection = Vector3.Transform(direction, rotationQuat);
             // 计算目标点
-            Vector3 targetPoint = centerPoint.ToVector3 + v1 * (float)radius;
+            Vector3 targetPoint = centerPoint.ToVector3 + rotationDirection * radius;
             return new PointContour(targetPoint.X, targetPoint.Y, PointContour.PointSymbolType.Cross);
         }
         /// <summary>

@@ -134,8 +134,7 @@ namespace Emgu.CV.UI.Overlay
             {
                 if (!View.Roi.IsAdding)
                 {
-                    PointF ImagePoint;
-                    ImagePoint = View.ImagePosition;
+                    PointF ImagePoint = View.ImagePosition;
                     View.Roi.InitPoint.X = ImagePoint.X;
                     View.Roi.InitPoint.Y = ImagePoint.Y;
 

@@ -159,7 +159,7 @@ namespace Emgu.CV.UI.Overlay
 
         public override object Clone()
         {
-            return new OvalContour((OvalContour)this);
+            return new OvalContour(this);
         }
 
         public override string ToString()

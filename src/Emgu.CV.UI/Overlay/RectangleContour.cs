@@ -237,10 +237,10 @@ namespace Emgu.CV.UI.Overlay
         public RectangleF GetBoundingRectangle()
         {
             RectangleF outrect = new RectangleF();
-            outrect.X = (float)(this.Center.X - this.Width / 2);
-            outrect.Y = (float)(this.Center.Y - this.Height / 2);
-            outrect.Width = (float)this.Width;
-            outrect.Height = (float)this.Height;
+            outrect.X = this.Center.X - this.Width / 2;
+            outrect.Y = this.Center.Y - this.Height / 2;
+            outrect.Width = this.Width;
+            outrect.Height = this.Height;
             return outrect;
         }
         /// <summary>
@@ -422,31 +422,31 @@ namespace Emgu.CV.UI.Overlay
             PointContour p = new PointContour(point.X, point.Y, PointContour.PointSymbolType.Cross);
             float x = 0;
             float y = 0;
-            bool InUpArea = false;
-            bool InDownArea = false;
+            bool CrossedX = false;
+            bool CrossedY = false;
             switch ((PosType)View.Roi.Items[i].EditObj.PosNum)
             {
                 case PosType.LeftUp:
                     {
                         if (p.X > View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
                         if (p.Y > View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InUpArea && InDownArea)
+                        if (CrossedX && CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightDown;
                             break;
                         }
-                        else if (InUpArea)
+                        else if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightUp;
                             break;
                         }
-                        else if (InDownArea)
+                        else if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftDown;
                             break;
@@ -464,23 +464,23 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.X < View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
                         if (p.Y > View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InUpArea && InDownArea)
+                        if (CrossedX && CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftDown;
                             break;
                         }
-                        else if (InUpArea)
+                        else if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftUp;
                             break;
                         }
-                        else if (InDownArea)
+                        else if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightDown;
                             break;
@@ -499,23 +499,23 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.X < View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
                         if (p.Y < View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InUpArea && InDownArea)
+                        if (CrossedX && CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftUp;
                             break;
                         }
-                        else if (InUpArea)
+                        else if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftDown;
                             break;
                         }
-                        else if (InDownArea)
+                        else if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightUp;
                             break;
@@ -534,23 +534,23 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.X > View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
                         if (p.Y < View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InUpArea && InDownArea)
+                        if (CrossedX && CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightUp;
                             break;
                         }
-                        else if (InUpArea)
+                        else if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightDown;
                             break;
                         }
-                        else if (InDownArea)
+                        else if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftUp;
                             break;
@@ -575,9 +575,9 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.Y > View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InDownArea)
+                        if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.BottomEdge;
                             break;
@@ -592,9 +592,9 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.X < View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
-                        if (InUpArea)
+                        if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.LeftEdge;
                             break;
@@ -609,9 +609,9 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.Y < View.Roi.InitPoint.Y)
                         {
-                            InDownArea = true;
+                            CrossedY = true;
                         }
-                        if (InDownArea)
+                        if (CrossedY)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.TopEdge;
                             break;
@@ -626,12 +626,12 @@ namespace Emgu.CV.UI.Overlay
                     {
                         if (p.X > View.Roi.InitPoint.X)
                         {
-                            InUpArea = true;
+                            CrossedX = true;
                         }
                         x = p.X - View.Roi.InitPoint.X;
                         obj.Width = Math.Abs(x);
                         obj.Center.X = p.X - x / 2;
-                        if (InUpArea)
+                        if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightEdge;
                             break;
