@@ -149,7 +149,7 @@ namespace Emgu.CV.UI
 
         public CameraBaseInfo BaseInfo = new CameraBaseInfo();
 
-        readonly System.Windows.Forms.Timer time;
+        readonly System.Windows.Forms.Timer timer;
 
         Task connecting = Task.CompletedTask;
 
@@ -169,15 +169,15 @@ namespace Emgu.CV.UI
 
             if (Num == 255)
             {
-                time = new System.Windows.Forms.Timer() { Interval = 10 };
-                time.Tick += Time_Tick;
-                time.Start();
+                timer = new System.Windows.Forms.Timer() { Interval = 10 };
+                timer.Tick += Timer_Tick;
+                timer.Start();
             }
         }
 
-        private void Time_Tick(object sender, EventArgs e)
+        private void Timer_Tick(object sender, EventArgs e)
         {
-            time.Stop();
+            timer.Stop();
             try
             {
                 if (!IsStop && !Connected && connecting.IsCompleted)
@@ -217,8 +217,8 @@ namespace Emgu.CV.UI
             {
                 if (!IsStop)
                 {
-                    time.Interval = Connected ? 10 : 1000;    // 未连接时每秒重连一次
-                    time.Start();
+                    timer.Interval = Connected ? 10 : 1000;    // 未连接时每秒重连一次
+                    timer.Start();
                 }
             }
         }
@@ -247,9 +247,9 @@ namespace Emgu.CV.UI
 
         public static byte[] CreateCommand(byte Num, CommandType Command, object Value = null)
         {
-            var upscource = new List<byte>();
+            var frame = new List<byte>();
             var body = new List<byte>();
-            upscource.Add(0x02);
+            frame.Add(0x02);
             body.Add(Num);
             body.Add((byte)Command);
             if (Value != null)
@@ -265,14 +265,14 @@ namespace Emgu.CV.UI
                 body.Add(0);
                 body.Add(0);
             }
-            upscource.AddRange(body.ToArray());
-            var crc = CameraComm.CRC16(body.ToArray());
+            frame.AddRange(body);
+            var crc = CRC16(body.ToArray());
 
-            upscource.Add((byte)((crc & 0xFF00) >> 8));
-            upscource.Add((byte)(crc & 0xFF));
+            frame.Add((byte)((crc & 0xFF00) >> 8));
+            frame.Add((byte)(crc & 0xFF));
 
-            upscource.Add(0x03);
-            return upscource.ToArray();
+            frame.Add(0x03);
+            return frame.ToArray();
         }
 
         public static StatusType ParseDataFrame(byte[] raw, byte Num, CommandType Command)
@@ -323,7 +323,7 @@ namespace Emgu.CV.UI
                 }
                 var buffer = new byte[raw.Length - 4];
                 Array.Copy(raw, 1, buffer, 0, raw.Length - 4);
-                var crc = CameraComm.CRC16(buffer.ToArray());
+                var crc = CRC16(buffer);
                 if (raw[raw.Length - 3] != ((crc & 0xFF00) >> 8) || raw[raw.Length - 2] != (crc & 0xFF))  // 校验不正确
                 {
                     Num = 0xFF;
@@ -361,8 +361,8 @@ namespace Emgu.CV.UI
                 }
                 var buffer = new byte[raw.Length - 4];
                 Array.Copy(raw, 1, buffer, 0, raw.Length - 4);
-                var crc = CameraComm.CRC16(buffer.ToArray());
-                if (raw[raw.Length - 3] != ((crc & 0xFF00) >> 8) || raw[raw.Length - 2] != (byte)(crc & 0xFF))  // 校验不正确
+                var crc = CRC16(buffer);
+                if (raw[raw.Length - 3] != ((crc & 0xFF00) >> 8) || raw[raw.Length - 2] != (crc & 0xFF))  // 校验不正确
                 {
                     value = null;
                     return StatusType.CRC_Err;
@@ -386,9 +386,9 @@ namespace Emgu.CV.UI
 
         public static byte[] CreateCommandS(byte Num, CommandType Command, StatusType Status, object Value = null)
         {
-            var upscource = new List<byte>();
+            var frame = new List<byte>();
             var body = new List<byte>();
-            upscource.Add(0x02);
+            frame.Add(0x02);
             body.Add(Num);
             body.Add((byte)Command);
             body.Add((byte)Status);
@@ -405,13 +405,13 @@ namespace Emgu.CV.UI
                 body.Add(0);
                 body.Add(0);
             }
-            upscource.AddRange(body.ToArray());
+            frame.AddRange(body);
             ushort crc = CRC16(body.ToArray());
 
-            upscource.Add((byte)((crc & 0xFF00) >> 8));
-            upscource.Add((byte)(crc & 0xFF));
-            upscource.Add(0x03);
-            return upscource.ToArray();
+            frame.Add((byte)((crc & 0xFF00) >> 8));
+            frame.Add((byte)(crc & 0xFF));
+            frame.Add(0x03);
+            return frame.ToArray();
         }
 
         public static StatusType FrameCheckS(byte[] raw, byte Num, out CommandType Command, out byte[] Value)
@@ -426,8 +426,8 @@ namespace Emgu.CV.UI
                 }
                 var buffer = new byte[raw.Length - 4];
                 Array.Copy(raw, 1, buffer, 0, raw.Length - 4);
-                var crc = CRC16(buffer.ToArray());
-                if (raw[raw.Length - 3] != ((crc & 0xFF00) >> 8) || raw[raw.Length - 2] != (byte)(crc & 0xFF))  // 校验不正确
+                var crc = CRC16(buffer);
+                if (raw[raw.Length - 3] != ((crc & 0xFF00) >> 8) || raw[raw.Length - 2] != (crc & 0xFF))  // 校验不正确
                 {
                     Command = CommandType.None;
                     Value = null;
@@ -853,10 +853,7 @@ namespace Emgu.CV.UI
                         var buff = new byte[TcpClient.Available];
                         TcpClient.Client.Receive(buff);
 
-                        var Status = ParseDataFrame(buff, Num, Command);
-
-                        if (Status == StatusType.OK) return StatusType.OK;
-                        else return Status;
+                        return ParseDataFrame(buff, Num, Command);
                     }
                     Thread.Sleep(1);
                 }
@@ -881,10 +878,7 @@ namespace Emgu.CV.UI
                         var buff = new byte[TcpClient.Available];
                         TcpClient.Client.Receive(buff);
 
-                        var Status = ParseDataFrame(buff, Num, Command);
-
-                        if (Status == StatusType.OK) return StatusType.OK;
-                        else return Status;
+                        return ParseDataFrame(buff, Num, Command);
                     }
                     Thread.Sleep(1);
                 }
