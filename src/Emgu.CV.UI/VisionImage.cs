@@ -228,7 +228,7 @@ namespace Emgu.CV.UI
         {
             if (Image != null)
             {
-                var pixels = new Rgb32Value[(int)rectangle.Height - 1 + 1, (int)rectangle.Width - 1 + 1];
+                var pixels = new Rgb32Value[(int)rectangle.Height, (int)rectangle.Width];
                 for (var i = 0; i < (int)rectangle.Height; i++)
                 {
                     for (var j = 0; j < (int)rectangle.Width; j++)
@@ -244,16 +244,16 @@ namespace Emgu.CV.UI
         }
 
         /// <summary>
-        /// ''' 获取图像上直线的像素值
-        /// ''' </summary>
+        /// 获取图像上直线的像素值
+        /// </summary>
         public PixelValue1D GetLinePixels(Emgu.CV.UI.Overlay.LineContour line)
         {
             if (Image != null)
             {
                 int L = (int)Main.GetDistance(line.Start, line.End);
-                float dX = (line.End.X - line.Start.X) / System.Convert.ToInt32(L);
-                float dY = (line.End.Y - line.Start.Y) / System.Convert.ToInt32(L);
-                var pixels = new Rgb32Value[L - 1 + 1];
+                float dX = (line.End.X - line.Start.X) / L;
+                float dY = (line.End.Y - line.Start.Y) / L;
+                var pixels = new Rgb32Value[L];
                 for (var i = 0; i <= pixels.Length - 1; i++)
                 {
                     PixelValue pix;
@@ -272,8 +272,8 @@ namespace Emgu.CV.UI
         }
 
         /// <summary>
-        /// ''' 获取ROI上的像素值
-        /// ''' </summary>
+        /// 获取ROI上的像素值
+        /// </summary>
         public PixelValue1D GetPixels(Roi roi)
         {
             var pixels = new System.Collections.Generic.List<Rgb32Value>();
@@ -288,9 +288,8 @@ namespace Emgu.CV.UI
                 else if (roi.obj is Emgu.CV.UI.Overlay.LineContour)
                 {
                     var L = (int)Math.Truncate(Main.GetDistance(((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start, ((Emgu.CV.UI.Overlay.LineContour)roi.obj).End));
-                    float dX = (((Emgu.CV.UI.Overlay.LineContour)roi.obj).End.X - ((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.X) / System.Convert.ToInt32(L);
-                    float dY;
-                    dY = (((Emgu.CV.UI.Overlay.LineContour)roi.obj).End.Y - ((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.Y) / System.Convert.ToInt32(L);
+                    float dX = (((Emgu.CV.UI.Overlay.LineContour)roi.obj).End.X - ((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.X) / L;
+                    float dY = (((Emgu.CV.UI.Overlay.LineContour)roi.obj).End.Y - ((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.Y) / L;
                     for (var i = 0; i <= L - 1; i++)
                     {
                         PixelValue pix = GetPixel(new Emgu.CV.UI.Overlay.PointContour(((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.X + dX * i, ((Emgu.CV.UI.Overlay.LineContour)roi.obj).Start.Y + dY * i, Emgu.CV.UI.Overlay.PointContour.PointSymbolType.Cross));
@@ -436,8 +435,8 @@ namespace Emgu.CV.UI
                                 angle = a_end - a_start;
                             else
                                 angle = a_end - a_start + 360;
-                            var a_add = (r_outside - r_inside) / (int)Math.Truncate((double)angle);
-                            intensity = angle / (int)Math.Truncate((double)angle);
+                            var a_add = (r_outside - r_inside) / (int)Math.Truncate(angle);
+                            intensity = angle / (int)Math.Truncate(angle);
                             var pt = new Emgu.CV.UI.Overlay.PointContour();
                             for (var i = a_start; i <= a_start + angle + ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity)
                             {
@@ -464,8 +463,8 @@ namespace Emgu.CV.UI
                                 angle = a_start - a_end + 360;
                             else
                                 angle = a_start - a_end;
-                            var a_add = (r_outside - r_inside) / (int)Math.Truncate((double)angle);
-                            intensity = -angle / (int)Math.Truncate((double)angle);
+                            var a_add = (r_outside - r_inside) / (int)Math.Truncate(angle);
+                            intensity = -angle / (int)Math.Truncate(angle);
                             var pt = new Emgu.CV.UI.Overlay.PointContour();
                             for (var i = a_start; i >= a_start - angle - ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity)
                             {
@@ -496,7 +495,7 @@ namespace Emgu.CV.UI
                             var angle = arcpass.CenterAngle;
                             if (arcpass.Arc_Dir == Arc_Dir.顺时针)
                             {
-                                var intensity_angle = angle / (int)Math.Truncate((double)angle);
+                                var intensity_angle = angle / (int)Math.Truncate(angle);
                                 for (var i = a; i <= a + angle + ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity_angle)
                                 {
                                     var pt = new Emgu.CV.UI.Overlay.PointContour();
@@ -511,7 +510,7 @@ namespace Emgu.CV.UI
                             }
                             else
                             {
-                                var intensity_angle = -angle / (int)Math.Truncate((double)angle);
+                                var intensity_angle = -angle / (int)Math.Truncate(angle);
                                 for (var i = a; i >= a - angle - ((Emgu.CV.UI.Overlay.Arc1Contour)roi.obj).Circle * 360; i = i + intensity_angle)
                                 {
                                     var pt = new Emgu.CV.UI.Overlay.PointContour();
@@ -577,8 +576,8 @@ namespace Emgu.CV.UI
                     for (var i = 1; i <= ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points.Count - 1; i++)
                     {
                         var L = (int)Math.Truncate(Main.GetDistance(((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1], ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i]));
-                        float dX = (((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i].X - ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].X) / System.Convert.ToInt32(L);
-                        float dY = (((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i].Y - ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].Y) / System.Convert.ToInt32(L);
+                        float dX = (((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i].X - ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].X) / L;
+                        float dY = (((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i].Y - ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].Y) / L;
                         for (var ii = 0; ii <= L - 1; ii++)
                         {
                             PixelValue pix = GetPixel(new Emgu.CV.UI.Overlay.PointContour(((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].X + dX * ii, ((Emgu.CV.UI.Overlay.FreehandRegionContour)roi.obj).Points[i - 1].Y + dY * ii, Emgu.CV.UI.Overlay.PointContour.PointSymbolType.Cross));
@@ -592,8 +591,8 @@ namespace Emgu.CV.UI
                     for (var i = 1; i <= ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points.Count - 1; i++)
                     {
                         var L = (int)Math.Truncate(Main.GetDistance(((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1], ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i]));
-                        float dX = (((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i].X - ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].X) / System.Convert.ToInt32(L);
-                        float dY = (((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i].Y - ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].Y) / System.Convert.ToInt32(L);
+                        float dX = (((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i].X - ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].X) / L;
+                        float dY = (((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i].Y - ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].Y) / L;
                         for (var ii = 0; ii <= L - 1; ii++)
                         {
                             PixelValue pix = GetPixel(new Emgu.CV.UI.Overlay.PointContour(((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].X + dX * ii, ((Emgu.CV.UI.Overlay.FreehandLineContour)roi.obj).Points[i - 1].Y + dY * ii, Emgu.CV.UI.Overlay.PointContour.PointSymbolType.Cross));
@@ -665,10 +664,10 @@ namespace Emgu.CV.UI
 
         public void UpdateImage(System.Drawing.Bitmap CamImage)
         {
-            var test = this._Image;
+            var holder = this._Image;
             _Image = CamImage.ToImage<Bgr, byte>();
             OnImageChange();
-            test?.Dispose();  //删除旧显存
+            holder?.Dispose();  //删除旧显存
         }
 
         #region 序列化-存储和读取
