@@ -920,7 +920,6 @@ namespace Emgu.CV.UI.Overlay
                     offset.Y = Pos.Y;
                     View.ImagePositionOffset = offset;
                     View.Invalidate();
-                    View.Invalidate();
 
                     View.OnRoiChanged(View.Roi.Items[i], Emgu.CV.UI.ROI.Contour.ContoursChangedAction.Change);
                     break;

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;   //Type "List":using System.Collections.Generic
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Emgu.CV.UI.Overlay
@@ -376,8 +376,7 @@ namespace Emgu.CV.UI.Overlay
             }
             else
             {
-                int index = -1;
-                index = FindIndex(s => (s.obj == obj));
+                int index = FindIndex(s => (s.obj == obj));
                 if (index >= 0)
                 {
                     base.RemoveAt(index);
@@ -1075,7 +1074,7 @@ namespace Emgu.CV.UI.Overlay
                     case PointContour.PointSymbolType.Pixel: //Only one pixel
                         using (System.Drawing.SolidBrush sb = new System.Drawing.SolidBrush(Color.Color))
                         {
-                            ImageViewer.Graphics.FillRectangle(sb, new System.Drawing.RectangleF((float)Point.X - 1, (float)Point.Y - 1, (float)2, (float)2));
+                            ImageViewer.Graphics.FillRectangle(sb, new System.Drawing.RectangleF(Point.X - 1, Point.Y - 1, 2, 2));
                         }
                         break;
                     case PointContour.PointSymbolType.Cross:
@@ -1105,7 +1104,7 @@ namespace Emgu.CV.UI.Overlay
                     rgb = rgb.ReversibleColor;
                     using (System.Drawing.SolidBrush sb = new System.Drawing.SolidBrush(rgb.Color))
                     {
-                        ImageViewer.Graphics.FillRectangle(sb, new System.Drawing.RectangleF((float)Point.X - 1, (float)Point.Y - 1, (float)2, (float)2));
+                        ImageViewer.Graphics.FillRectangle(sb, new System.Drawing.RectangleF(Point.X - 1, Point.Y - 1, 2, 2));
                     }
                     break;
                 case PointContour.PointSymbolType.Cross:
@@ -1140,10 +1139,10 @@ namespace Emgu.CV.UI.Overlay
             DrawLine(ImageViewer, Positioning.Line(PositioningContour.PosType.HeightEdge), Color, true, LineContour.LineType.Arrow);
             if (Positioning.Radius > 0)
             {
-                OvalContour Oval = new OvalContour((PointContour)Positioning, Positioning.Radius * 2, Positioning.Radius * 2);
+                OvalContour Oval = new OvalContour(Positioning, Positioning.Radius * 2, Positioning.Radius * 2);
                 DrawOval(ImageViewer, Oval, Color);
             }
-            DrawPoint(ImageViewer, (PointContour)Positioning, Color);
+            DrawPoint(ImageViewer, Positioning, Color);
         }
         internal static void DrawReversiblePositioning(ImageBox ImageViewer, PositioningContour Positioning)
         {
@@ -1151,7 +1150,7 @@ namespace Emgu.CV.UI.Overlay
             DrawReversibleLine(ImageViewer, Positioning.Line(PositioningContour.PosType.HeightEdge), true, LineContour.LineType.Arrow);
             if (Positioning.Radius > 0)
             {
-                OvalContour Oval = new OvalContour((PointContour)Positioning, Positioning.Radius * 2, Positioning.Radius * 2);
+                OvalContour Oval = new OvalContour(Positioning, Positioning.Radius * 2, Positioning.Radius * 2);
                 System.Drawing.Color[] colors = GetOvalColor(ImageViewer, Oval);
                 DrawOval(ImageViewer, Oval, colors);
             }
@@ -1179,12 +1178,6 @@ namespace Emgu.CV.UI.Overlay
         internal static void DrawLine(ImageBox ImageViewer, OverlayStructure Overlay, bool IsRealArrow = false)
         {
             LineContour Line = (LineContour)Overlay.obj;
-            System.Drawing.PointF s = new System.Drawing.PointF();
-            System.Drawing.PointF t = new System.Drawing.PointF();
-            s.X = Line.Start.X;
-            s.Y = Line.Start.Y;
-            t.X = Line.End.X;
-            t.Y = Line.End.Y;
             if (Overlay.IsReversibleColor)
             {
                 DrawReversibleLine(ImageViewer, Line, IsRealArrow, Line.Type);
@@ -1625,7 +1618,7 @@ namespace Emgu.CV.UI.Overlay
                         }
                         using (System.Drawing.Pen p = new System.Drawing.Pen(Overlay.color.Color))
                         {
-                            ImageViewer.Graphics.DrawArc(p, (float)(arc.Center.X - arc.Radius), (float)(arc.Center.Y - arc.Radius), (float)(arc.Radius * 2), (float)(arc.Radius * 2), (float)arc.StartAngle, (float)arc.SweepAngle);
+                            ImageViewer.Graphics.DrawArc(p, arc.Center.X - arc.Radius, arc.Center.Y - arc.Radius, arc.Radius * 2, arc.Radius * 2, arc.StartAngle, arc.SweepAngle);
                         }
                     }
                     break;
@@ -1854,11 +1847,8 @@ namespace Emgu.CV.UI.Overlay
             }
             else
             {
-                System.Drawing.PointF Poi = new System.Drawing.PointF();
                 List<System.Drawing.PointF> pts = new List<System.Drawing.PointF>();
                 double m = 4 / ImageViewer.ZoomScale; //Used to modify overlay
-                Poi.X = RotatedRectangle.Center.X;
-                Poi.Y = RotatedRectangle.Center.Y;
                 for (int i = 0; i < 8; i++)
                 {
                     System.Drawing.PointF to1 = new System.Drawing.PointF();
@@ -1912,7 +1902,6 @@ namespace Emgu.CV.UI.Overlay
                                 System.Drawing.PointF to5 = new System.Drawing.PointF();
                                 System.Drawing.PointF to6 = new System.Drawing.PointF();
                                 System.Drawing.PointF to7 = new System.Drawing.PointF();
-                                Ptss.Clear();
                                 Ptss.Add(pts[5]);
                                 to5.X = (float)(15 / ImageViewer.ZoomScale * Math.Cos(RotatedRectangle.Angle / 57.29577951308232 + Math.PI / 12 + Math.PI) + pts[5].X); //Point 1
                                 to5.Y = (float)(15 / ImageViewer.ZoomScale * Math.Sin(RotatedRectangle.Angle / 57.29577951308232 + Math.PI / 12 + Math.PI) + pts[5].Y);
@@ -2086,8 +2075,8 @@ namespace Emgu.CV.UI.Overlay
                                         pts.Add(to);
                                 }
                             }
-                            Cen1.X = (float)(ArcPass.Center.X);
-                            Cen1.Y = (float)(ArcPass.Center.Y);
+                            Cen1.X = ArcPass.Center.X;
+                            Cen1.Y = ArcPass.Center.Y;
                         }
                         break;
                     case Arc1Contour.ArcType.Center:
@@ -2156,8 +2145,8 @@ namespace Emgu.CV.UI.Overlay
                                         pts.Add(to);
                                 }
                             }
-                            Cen1.X = (float)(Arc.MidPoint.X);
-                            Cen1.Y = (float)(Arc.MidPoint.Y);
+                            Cen1.X = Arc.MidPoint.X;
+                            Cen1.Y = Arc.MidPoint.Y;
                         }
                         break;
                 }
@@ -2671,7 +2660,7 @@ namespace Emgu.CV.UI.Overlay
 
             for (float delta = 0; delta <= Line.Length; delta += spacing)
             {
-                float factor = (float)delta / Line.Length;
+                float factor = delta / Line.Length;
                 float iXOffset = Line.Start.X + factor * dx;
                 float iYOffset = Line.Start.Y + factor * dY;
 
@@ -2692,7 +2681,7 @@ namespace Emgu.CV.UI.Overlay
             for (float Delta = 0; Delta <= Line.Length; Delta += Spacing)
             {
                 float Scale = (float)(1 / ImageViewer.ZoomScale);
-                float Factor = (float)Delta / Line.Length;
+                float Factor = Delta / Line.Length;
                 float XOffset = Line.Start.X + Factor * dx - Scale / 2;
                 float YOffset = Line.Start.Y + Factor * dy - Scale / 2;
                 int index = (int)(Delta / Spacing);
@@ -2774,7 +2763,7 @@ namespace Emgu.CV.UI.Overlay
             float LengthOfLine = (float)(ab.arcLength * ImageViewer.ZoomScale);
             float AngleIncrement = ab.sweepAngle / LengthOfLine;
             List<System.Drawing.Color> RGB = new List<System.Drawing.Color>();
-            for (float Angle = (float)ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
+            for (float Angle = ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
             {
                 float x = (float)(ab.center.X + ab.radius * Math.Cos(Angle / 57.29577951308232));
                 float y = (float)(ab.center.Y + ab.radius * Math.Sin(Angle / 57.29577951308232));
@@ -2789,12 +2778,12 @@ namespace Emgu.CV.UI.Overlay
             Arc1Contour.ArcInfo ab = Arc.Info;
             float LengthOfLine = (float)(ab.arcLength * ImageViewer.ZoomScale);
             float AngleIncrement = ab.sweepAngle / LengthOfLine;
-            for (float Angle = (float)ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
+            for (float Angle = ab.startAng; Angle <= ab.startAng + ab.sweepAngle; Angle += AngleIncrement)
             {
                 float Scale = (float)(1 / ImageViewer.ZoomScale);
                 float x = (float)(ab.center.X + ab.radius * Math.Cos(Angle / 57.29577951308232)) - Scale / 2;
                 float y = (float)(ab.center.Y + ab.radius * Math.Sin(Angle / 57.29577951308232)) - Scale / 2;
-                using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[(int)((Angle - (float)ab.startAng) / AngleIncrement)]))
+                using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[(int)((Angle - ab.startAng) / AngleIncrement)]))
                 {
                     ImageViewer.Graphics.FillRectangle(solidBrush, new System.Drawing.RectangleF(x, y, Scale, Scale));
                 }

@@ -719,7 +719,7 @@ namespace Emgu.CV.UI.Overlay
 
 		#endregion
 
-		#region "ConstruNote"
+		#region "Construction"
 
 		public PositioningContour(float x, float y, float Radius, int LineLength)
 		{
@@ -903,7 +903,7 @@ namespace Emgu.CV.UI.Overlay
 
 		internal static bool CheckEx(ImageBox View, int i, PointF Point, ref bool OnRefresh)
 		{
-            PositioningContour p = (PositioningContour)(@View.Roi.Items[i].Shape);
+            PositioningContour p = (PositioningContour)View.Roi.Items[i].Shape;
 			View.Roi.Items[i].EditObj.PosNum = View.Roi.CheckDistance(i, Point);
 			float value = 0;
 			switch ((PositioningContour.PosType)View.Roi.Items[i].EditObj.PosNum)

@@ -343,8 +343,7 @@ namespace Emgu.CV.UI.ROI
                 if (Line != null)
                 {
                     // 选中直线
-                    int tDistance;
-                    tDistance = Convert.ToInt32(Main.GetDistance(Line.Start, Line.End));
+                    int tDistance = Convert.ToInt32(Main.GetDistance(Line.Start, Line.End));
                     if (tDistance == 0)
                     {
                         if (Main.GetDistance(new PointContour(Line.End.X, Line.End.Y, PointContour.PointSymbolType.Cross), Point) <= 10 / ImageViewer.ZoomScale)
@@ -410,8 +409,7 @@ namespace Emgu.CV.UI.ROI
                 if (Polygon != null)
                 {
                     // 选中多边形
-                    List<PointContour> pointList;
-                    pointList = new List<PointContour>();
+                    List<PointContour> pointList = new List<PointContour>();
                     pointList.AddRange(Polygon.Points.ToArray());
                     pointList.Add(pointList[0]);
 
