@@ -136,6 +136,7 @@ namespace Emgu.CV.UI.Overlay
             this._OuterRadius = Annulus.OuterRadius;
             this.StartAngle = Annulus.StartAngle;
             this.EndAngle = Annulus.EndAngle;
+            this._IntervalAngle = Annulus.IntervalAngle;
         }
         public override void Move(float dx, float dy)
         {
@@ -271,6 +272,7 @@ namespace Emgu.CV.UI.Overlay
                     AnnulusContour annulusContour = View.Roi.Items[i].EditObj.obj as AnnulusContour;
                     if (annulusContour != null)
                     {
+                        annulusContour._InnerRadius = 0f;
                         annulusContour.OuterRadius = (float)Main.GetDistance(annulusContour.Center, View.ImagePosition);
                         annulusContour.InnerRadius = annulusContour.OuterRadius / 3f;
                         View.OnRoiChanged(View.Roi.Items[i], ContoursChangedAction.Change);

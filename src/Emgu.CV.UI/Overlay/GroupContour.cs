@@ -814,7 +814,7 @@ namespace Emgu.CV.UI.Overlay
         {
             get
             {
-                return (Angle) * (180 / Math.PI);
+                return Angle;
             }
         }
 

@@ -139,6 +139,7 @@ namespace Emgu.CV.UI.Overlay
 			X = Point.X;
 			Y = Point.Y;
 			C = Point.C;
+			symbol = Point.symbol;
 		}
 
 		public PointContour(PointF Point)

@@ -634,6 +634,7 @@ namespace Emgu.CV.UI.Overlay
                         if (CrossedX)
                         {
                             View.Roi.Items[i].EditObj.PosNum = (int)PosType.RightEdge;
+                            View.OnRoiChanged(View.Roi.Items[i], Emgu.CV.UI.ROI.Contour.ContoursChangedAction.Change);
                             break;
                         }
                         

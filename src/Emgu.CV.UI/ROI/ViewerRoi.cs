@@ -331,7 +331,7 @@ namespace Emgu.CV.UI.ROI
                 if (Point1 != null)
                 {
                     // 选中点
-                    if (Main.GetDistance(Point1, Point) <= 10)
+                    if (Main.GetDistance(Point1, Point) <= 10 / ImageViewer.ZoomScale)
                     {
                         // 拖拽实体
                         return 1;
