@@ -1013,6 +1013,9 @@ namespace Emgu.CV.UI.Overlay
                     case DrawType.Oval:
                         DrawOval(ImageViewer, Overlay);
                         break;
+                    case DrawType.Annulus:
+                        DrawAnnulus(ImageViewer, Overlay);
+                        break;
                     case DrawType.Text:
                         DrawText(ImageViewer, Overlay);
                         break;
@@ -1709,12 +1712,14 @@ namespace Emgu.CV.UI.Overlay
                     switch (Overlay.Mode)
                     {
                         case DrawingMode.DrawValue:
+                        case DrawingMode.ClosedDraw:
                             using (System.Drawing.Pen p = new System.Drawing.Pen(Overlay.color.Color) { Width = (float)(1 / ImageViewer.ZoomScale) })
                             {
                                 ImageViewer.Graphics.DrawPolygon(p, points);
                             }
                             break;
                         case DrawingMode.PaintValue:
+                        case DrawingMode.ClosedPaint:
                             using (System.Drawing.SolidBrush sb = new System.Drawing.SolidBrush(Overlay.color.Color))
                             {
                                 ImageViewer.Graphics.FillPolygon(sb, points); //Display cavity surface mode
@@ -2613,6 +2618,8 @@ namespace Emgu.CV.UI.Overlay
                     ImageViewer.Graphics.DrawString(Overlay.Text, font, sb, p, format); // Draws a string in the specified position on the drawing surface using the specified brush
                     ImageViewer.Graphics.Restore(state);
                 }
+                font.Dispose();
+                format.Dispose();
             }
         }
 
@@ -2685,7 +2692,7 @@ namespace Emgu.CV.UI.Overlay
                 float XOffset = Line.Start.X + Factor * dx - Scale / 2;
                 float YOffset = Line.Start.Y + Factor * dy - Scale / 2;
                 int index = (int)(Delta / Spacing);
-                if (index > 0 && index < Colors.Length)
+                if (index >= 0 && index < Colors.Length)
                 {
                     using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(Colors[index]))
                     {
