@@ -467,6 +467,7 @@ namespace Emgu.CV.UI
 
                 lock (this)
                 {
+                    TcpClient?.Close();
                     TcpClient = new TcpClient(IP, Port)
                     {
                         SendTimeout = 5000,
@@ -492,7 +493,7 @@ namespace Emgu.CV.UI
             try
             {
                 IsStop = true;
-                if (TcpClient != default && TcpClient.Client != default && TcpClient.Connected)
+                if (TcpClient != default && TcpClient.Client != default)
                 {
                     TcpClient.Client.Close();
                     TcpClient.Close();
@@ -545,7 +546,7 @@ namespace Emgu.CV.UI
 
         public void AddLog(string Str)
         {
-            string FileName = string.Format("CameraComm_Log_{0}_", Num) + DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString() + ".txt";
+            string FileName = string.Format("CameraComm_Log_{0}_", Num) + DateTime.Now.ToString("yyyyMMdd") + ".txt";
             string InputString = "";
             try
             {
