@@ -45,7 +45,7 @@ namespace Emgu.CV.UI
 
         public void ChageImage(Mat Im)
         {
-            _Image = Im.ToImage<Bgr, byte>();
+            Image = Im.ToImage<Bgr, byte>();
         }
 
 
@@ -640,7 +640,7 @@ namespace Emgu.CV.UI
         public VisionImage Clone()
         {
             var v_Image = new VisionImage();
-            v_Image.Image = Image.Clone();
+            v_Image.Image = Image?.Clone();
             if (MaskOffset != null)
                 v_Image.MaskOffset = (Emgu.CV.UI.Overlay.PointContour)MaskOffset.Clone();
             else
@@ -674,8 +674,8 @@ namespace Emgu.CV.UI
 
         public void ReadFile(string fileName, ImreadModes loadType = ImreadModes.Grayscale)
         {
-            var image = CvInvoke.Imread(fileName, loadType);
-            this.Image = image.ToImage<Bgr, byte>();
+            using (var image = CvInvoke.Imread(fileName, loadType))
+                this.Image = image.ToImage<Bgr, byte>();
         }
 
         public void WriteFile(string fileName)

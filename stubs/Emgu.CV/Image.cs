@@ -87,7 +87,7 @@ namespace Emgu.CV
     }
 
     /// <summary>An image of any channel count, as Imread gives it.</summary>
-    public class Mat : CvArray
+    public class Mat : CvArray, IDisposable
     {
         public Image<TColor, TDepth> ToImage<TColor, TDepth>() where TColor : struct, IColor where TDepth : new()
         {
@@ -95,6 +95,8 @@ namespace Emgu.CV
             image.CopyFrom(this, image.Channels);
             return image;
         }
+
+        public void Dispose() { }
     }
 
     /// <summary>What Emgu hands to functions that read an image.</summary>
