@@ -9,10 +9,12 @@ namespace Emgu.CV
 {
     /// <summary>Pixels of 8 bits a channel, row after row, channels interleaved (B, G, R for colour).</summary>
     [Serializable]
-    public abstract class CvArray
+    public abstract class CvArray : IDisposable
     {
         internal int Cols, Rows, Channels;
         internal byte[] Data;
+
+        public void Dispose() { }
 
         internal void Allocate(int cols, int rows, int channels)
         {
@@ -87,7 +89,7 @@ namespace Emgu.CV
     }
 
     /// <summary>An image of any channel count, as Imread gives it.</summary>
-    public class Mat : CvArray, IDisposable
+    public class Mat : CvArray
     {
         public Image<TColor, TDepth> ToImage<TColor, TDepth>() where TColor : struct, IColor where TDepth : new()
         {
@@ -95,8 +97,6 @@ namespace Emgu.CV
             image.CopyFrom(this, image.Channels);
             return image;
         }
-
-        public void Dispose() { }
     }
 
     /// <summary>What Emgu hands to functions that read an image.</summary>
@@ -107,7 +107,7 @@ namespace Emgu.CV
     }
 
     [Serializable]
-    public class Image<TColor, TDepth> : CvArray, IDisposable where TColor : struct, IColor where TDepth : new()
+    public class Image<TColor, TDepth> : CvArray where TColor : struct, IColor where TDepth : new()
     {
         public Image(int width, int height)
         {
@@ -159,8 +159,6 @@ namespace Emgu.CV
         }
 
         public InputArray GetInputArray() => new InputArray(this);
-
-        public void Dispose() { }
     }
 
     public static class BitmapExtension
